@@ -1,0 +1,6 @@
+using System;
+
+public class DownloadProgressCompletedEventArgs : EventArgs
+{
+    public byte[] DataArray { get; set; }
+}

@@ -1,0 +1,11 @@
+namespace Talnodex.Theta.Views.Base
+{
+    /// <summary>
+    /// Landscape is the default value.
+    /// </summary>
+    public enum PageOrientation
+    {
+        Landscape,
+        Portrait
+    }
+}
