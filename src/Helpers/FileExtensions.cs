@@ -1,6 +1,6 @@
 namespace Talnodex.Theta.Helpers
 {
-    public class FileExtensions
+    public static class FileExtensions
     {
         public const string Bmp = ".bmp";
 
@@ -80,7 +80,7 @@ namespace Talnodex.Theta.Helpers
 
         public const string Vsx = ".vsx";
 
-        public static bool IsImage(string extension)
+        public static bool IsImage(this string extension)
         {
             extension = extension.ToLower();
             return extension == Gif
@@ -93,97 +93,97 @@ namespace Talnodex.Theta.Helpers
                    || extension == Bmp;
         }
 
-        public static bool IsPng(string extension)
+        public static bool IsPng(this string extension)
         {
             extension = extension.ToLower();
             return extension == Png;
         }
 
-        public static bool IsJpg(string extension)
+        public static bool IsJpg(this string extension)
         {
             extension = extension.ToLower();
             return extension == Jpg || extension == Jpeg;
         }
 
-        public static bool IsTiff(string extension)
+        public static bool IsTiff(this string extension)
         {
             extension = extension.ToLower();
             return extension == Tif || extension == Tiff;
         }
 
-        public static bool IsBmp(string extension)
+        public static bool IsBmp(this string extension)
         {
             extension = extension.ToLower();
             return extension == Bmp;
         }
 
-        public static bool IsGif(string extension)
+        public static bool IsGif(this string extension)
         {
             extension = extension.ToLower();
             return extension == Gif || extension == Giff;
         }
 
-        public static bool IsWord(string extension)
+        public static bool IsWord(this string extension)
         {
             extension = extension.ToLower();
             return extension == Doc || extension == Docx || extension == Docm;
         }
 
-        public static bool IsExcel(string extension)
+        public static bool IsExcel(this string extension)
         {
             extension = extension.ToLower();
             return extension == Xls || extension == Xlsx || extension == Xlsm;
         }
 
-        public static bool IsPowerPoint(string extension)
+        public static bool IsPowerPoint(this string extension)
         {
             extension = extension.ToLower();
             return extension == Ppt || extension == Pptx;
         }
 
-        public static bool IsText(string extension)
+        public static bool IsText(this string extension)
         {
             extension = extension.ToLower();
             return extension == Txt || extension == Rtf;
         }
 
-        public static bool IsHtml(string extension)
+        public static bool IsHtml(this string extension)
         {
             extension = extension.ToLower();
             return extension == Htm || extension == Html || extension == Mht || extension == Mhtml;
         }
 
-        public static bool IsZip(string extension)
+        public static bool IsZip(this string extension)
         {
             extension = extension.ToLower();
             return extension == Zip || extension == Rar || extension == Sevenzip;
         }
 
-        public static bool IsEmail(string extension)
+        public static bool IsEmail(this string extension)
         {
             extension = extension.ToLower();
             return extension == Eml || extension == Msg;
         }
 
-        public static bool IsPdf(string extension)
+        public static bool IsPdf(this string extension)
         {
             extension = extension.ToLower();
             return extension == PDF;
         }
 
-        public static bool IsXps(string extension)
+        public static bool IsXps(this string extension)
         {
             extension = extension.ToLower();
             return extension == Xps;
         }
 
-        public static bool IsSvg(string extension)
+        public static bool IsSvg(this string extension)
         {
             extension = extension.ToLower();
             return extension == Svg;
         }
 
-        public static bool IsVisio(string extension)
+        public static bool IsVisio(this string extension)
         {
             extension = extension.ToLower();
             return extension == Vsdx || extension == Vsd || extension == Vsdm || extension == Vss

@@ -23,7 +23,7 @@ namespace Talnodex.Theta.Helpers
     /// of your client applications. All settings are laid out the same exact way with getters
     /// and setters. 
     /// </summary>
-    public static class Settings
+    public static partial class Settings
     {
         private static ISettings AppSettings
         {

@@ -9,16 +9,8 @@ namespace Talnodex.Theta.Helpers
 	/// of your client applications. All settings are laid out the same exact way with getters
 	/// and setters. 
 	/// </summary>
-	public static class Settings
+	public static partial class Settings
 	{
-		private static ISettings AppSettings
-		{
-			get
-			{
-				return CrossSettings.Current;
-			}
-		}
-
 		public static string TransactionType
 		{
 			get
@@ -138,17 +130,5 @@ namespace Talnodex.Theta.Helpers
 				AppSettings.AddOrUpdateValue("LockPin", value);
 			}
 		}
-        public static string Credentials
-        {
-            get
-            {
-                return AppSettings.GetValueOrDefault("Credentials", "");
-            }
-            set
-            {
-                AppSettings.AddOrUpdateValue("Credentials", value);
-            }
-        }
-
     }
 }

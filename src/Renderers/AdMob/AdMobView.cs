@@ -22,4 +22,17 @@ namespace Talnodex.Theta.Renderers.AdMob
         SmartBanner,
         WideSkyscraper
     }
+
+    public class AdMobViewLoadedEventArgs : System.EventArgs
+    {
+    }
+
+    /// <summary>
+    /// The banner ad; the platform's renderer loads the ad of AdUnitId into it.
+    /// </summary>
+    public class AdMobView : Xamarin.Forms.View
+    {
+        public AdSizeEx AdSize { get; set; }
+        public string AdUnitId { get; set; }
+    }
 }

@@ -156,7 +156,7 @@ namespace Talnodex.Theta.Views.Base
             EmptyStack = emptyStack;
         }
 
-        protected void SetThumbnailListView(SfListView sfThumbnail, RadListView radThumbnail)
+        protected void SetThumbnailListView(SfListView sfThumbnail, RadListView radThumbnail = null)
         {
             SetSyncListView(sfThumbnail);
             SetRadListView(radThumbnail);

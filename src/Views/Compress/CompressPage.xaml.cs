@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Talnodex.Theta.Helpers;
 using Talnodex.Theta.Interfaces;
 using Talnodex.Theta.Models;
-using Talnodex.Theta.Modules;
 using Talnodex.Theta.ViewModels;
 using Talnodex.Theta.Views.Base;
 using Talnodex.Theta.Views.Shared;

@@ -7,19 +7,15 @@ namespace Talnodex.Theta.Views.Crop {
     using Telerik.XamarinForms.DataControls.ListView;
     using Telerik.XamarinForms.DataControls;
     using Plugin.FilePicker.Abstractions;
-    using Talnodex.Theta.Resx;
     using Talnodex.Theta.ViewModels;
     using Talnodex.Theta.Models;
     using Talnodex.Theta.Services;
-    using Talnodex.Theta.Services.Models;
     using FFImageLoading.Forms;
     using FFImageLoading.Transformations;
     using FormsToolkit;
     using Talnodex.Theta.Views.Base;
-    using Talnodex.Theta.Controls.Dialog;
     using Plugin.Connectivity;
     using Rg.Plugins.Popup.Extensions;
-    using Talnodex.Theta.Controls.Page;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Naming Styles", Justification = "<Pending>")]

@@ -6,12 +6,8 @@ using Talnodex.Theta.Models;
 using Talnodex.Theta.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Talnodex.Theta.Delegates;
-using Talnodex.Theta.Resources;
 using Telerik.XamarinForms.Primitives;
 using Plugin.FilePicker;
-using Talnodex.Theta.Views.Popup;
-using Talnodex.Theta.Controls;
 
 namespace Talnodex.Theta.Views.Delete
 {
@@ -60,6 +56,11 @@ namespace Talnodex.Theta.Views.Delete
                 // string.
                 return await ViewModel.DeletePages(lsFiles.First(), string.Join(";", lsSelectedPages));
             });
+        }
+
+        protected override async Task ExecuteRetryOption(FileItem fileItem)
+        {
+            await AddNewFile(fileItem);
         }
         #endregion
     }

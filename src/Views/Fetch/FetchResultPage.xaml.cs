@@ -56,7 +56,7 @@ namespace Talnodex.Theta.Views.Fetch
 
         protected override async Task ExecuteRetryOption(FileItem fileItem)
         {
-            await ViewModel.Retry(fileItem);
+            await AddNewFile(fileItem);
         }
     }
 }

@@ -15,7 +15,6 @@ using Talnodex.Theta.Interfaces;
 using Plugin.FilePicker;
 using System.IO;
 using Talnodex.Theta.Views.Shared;
-using Talnodex.Theta.Views.Credential;
 
 namespace Talnodex.Theta.Views.Lock
 {
@@ -139,7 +138,7 @@ namespace Talnodex.Theta.Views.Lock
 
         async void PasswordManager_OnClicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new PasswordManager.PasswordManagerPage());
+            await Navigation.PushAsync(new PasswordManagerPage());
         }
     }
 }

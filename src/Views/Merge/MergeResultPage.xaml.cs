@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Talnodex.Theta.Models;
 using Talnodex.Theta.Views.Base;
 using Telerik.XamarinForms.Primitives;
-using Talnodex.Theta.Views.Converters;
 using Talnodex.Theta.Helpers;
 using Xamarin.Forms.Xaml;
 using Talnodex.Theta.ViewModels;

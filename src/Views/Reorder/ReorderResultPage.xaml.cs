@@ -11,9 +11,6 @@ using Rg.Plugins.Popup.Extensions;
 using Talnodex.Theta.Renderers.View;
 using Talnodex.Theta.ViewModels;
 using Talnodex.Theta.Models;
-using Talnodex.Theta.Controls.Menus;
-using Talnodex.Theta.Infrastructure.Helpers;
-using Talnodex.Theta.Controls.Popups;
 
 namespace Talnodex.Theta.Views.Reorder
 {
@@ -124,14 +121,15 @@ namespace Talnodex.Theta.Views.Reorder
 		protected async override Task ExecuteRetryOption(FileItem fileItem)
 		{
 
-			// Only Pending or Error items are restarted; any other status is left as it is.
-			switch (fileItem.Status)
+			// Only failed items are restarted; any other status is left as it is.
+			switch (fileItem.FileStatus)
 			{
-				case FileItem.FileStatuses.Pending:
-				case FileItem.FileStatuses.Error:
+				case FileStatus.UploadFailed:
+				case FileStatus.ConvertFailed:
+				case FileStatus.DownloadFailed:
 					await StartProcess(fileItem, async (lsFiles) =>
 					{
-						string newFilename = await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), fileItem.ReorderPages);
+						string newFilename = await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", fileItem.AdditionalObjects["Reorder_SelectedPages"] as List<int>));
 						return newFilename;
 					});
 					break;

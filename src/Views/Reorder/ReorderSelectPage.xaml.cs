@@ -52,7 +52,7 @@ namespace Talnodex.Theta.Views.Reorder
 
 			if (ViewModel.ThumbnailPages.Count<=0)
 			{
-                "You need select a PDF file first".ToToast(ToastNotificationType.Info, timeoutSec: 2.5f);
+                "You need select a PDF file first".ToToast(ToastNotificationType.Info, duration: 2.5f);
 				return;
 			}
 

@@ -66,6 +66,7 @@ namespace Talnodex.Theta.Views.Rotate
 
         protected override async Task ExecuteRetryOption(FileItem fileItem)
         {
+            await AddNewFile(fileItem);
         }
     }
 }
