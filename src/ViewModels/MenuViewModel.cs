@@ -59,6 +59,7 @@ namespace Talnodex.Theta.ViewModels
                     // match against the stored list, so each Name must stay unique.
                     menuItemList = new List<MenuItem>()
                 {
+                    new MenuItem{ Icon = "ToPdf",Name = MenuItemEnum.ToPdf, Foreground = ColorEx.ToPdfColor.ToHex(), Text = "TO PDF", Group = "MANAGE DOCUMENTS", IsItemPurchased = false, PurchasedColor = Color.MediumSeaGreen.ToHex() , IsTimerVisible= false,TimerText = string.Empty ,TimerColor = Color.Gray.ToHex()},
                     new MenuItem{ Icon = "Merge",Name = MenuItemEnum.Merge, Foreground = ColorEx.MergeColor.ToHex(), Text = "MERGE", Group = "MANAGE DOCUMENTS", IsItemPurchased = false, PurchasedColor = Color.MediumSeaGreen.ToHex() , IsTimerVisible= false,TimerText = string.Empty ,TimerColor = Color.Gray.ToHex()},
                     new MenuItem{ Icon = "Compress",Name = MenuItemEnum.Compress,  Foreground = ColorEx.CompressColor.ToHex(),  Text = "COMPRESS", Group = "MANAGE DOCUMENTS", IsItemPurchased = false, PurchasedColor = Color.MediumSeaGreen.ToHex() , IsTimerVisible= false,TimerText = string.Empty,TimerColor = Color.Gray.ToHex()},
                     new MenuItem{ Icon = "Flatten",Name = MenuItemEnum.Flatten,  Foreground = ColorEx.FlattenColor.ToHex(),  Text = "FLATTEN", Group = "MANAGE DOCUMENTS", IsItemPurchased = false, PurchasedColor = Color.MediumSeaGreen.ToHex() , IsTimerVisible= false,TimerText = string.Empty,TimerColor = Color.Gray.ToHex()},

@@ -1,0 +1,141 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using Talnodex.Theta.Host;
+using Xamarin.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Talnodex.Theta.Tests
+{
+    /// <summary>
+    /// One test's run of the app: its own app folder, the console's input and output, and the PDF
+    /// service stand-in on a free 127.0.0.1 port (one per test run).
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        static readonly Lazy<string> Service = new Lazy<string>(StartService);
+        static Process _service;
+
+        public readonly string Folder = Directory.CreateTempSubdirectory("theta-test").FullName;
+        public readonly Queue<string> Input = new Queue<string>();
+        readonly StringWriter _output = new StringWriter();
+        public Phone Phone { get; }
+
+        static Session() => PdfSharp.Fonts.GlobalFontSettings.FontResolver = new DejaVuFonts();
+
+        public Session()
+        {
+            Environment.SetEnvironmentVariable("THETA_SERVICE_URL", Service.Value);
+            Console.SetIn(new QueueReader(Input));
+            Console.SetOut(TextWriter.Synchronized(_output));
+            Phone = Phone.Start(Path.Combine(Folder, "app"));
+            Phone.WaitForMenu();
+        }
+
+        public string Output => _output.ToString();
+
+        public static string ServiceFolder => Path.Combine(Path.GetTempPath(), "theta-test-service");
+
+        static string StartService()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var dll = Path.Combine(Root, "stubs", "PdfService", "bin", new DirectoryInfo(System.AppContext.BaseDirectory).Parent.Name, "net10.0", "PdfService.dll");
+            var start = new ProcessStartInfo("dotnet") { ArgumentList = { dll, "--urls", url, "--files", ServiceFolder } };
+            start.Environment["Logging__LogLevel__Default"] = "Warning";
+            _service = Process.Start(start);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => _service.Kill(true);
+            using var client = new HttpClient();
+            for (var i = 0; i < 200; i++)
+            {
+                try
+                {
+                    client.GetAsync(url + "/Micro/DownloadFile?fileName=none").Wait();
+                    return url;
+                }
+                catch (AggregateException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            throw new TimeoutException("The PDF service did not start");
+        }
+
+        static string Root
+        {
+            get
+            {
+                var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "Talnodex.Theta.sln")))
+                    dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+
+        public T OnMain<T>(Func<T> func) => Phone.MainLoop.Invoke(func).Result;
+
+        public void OnMain(Action action) => Phone.MainLoop.Invoke(action).Wait();
+
+        public void WaitUntil(Func<bool> condition, double seconds = 120) => Phone.WaitUntil(condition, seconds);
+
+        /// <summary>Taps the menu tile with this text and waits for its page.</summary>
+        public Page OpenTool(string text)
+        {
+            var before = OnMain(() => Phone.Navigation.CurrentPage);
+            OnMain(() =>
+            {
+                var list = Phone.Menu.FindByName<Syncfusion.ListView.XForms.SfListView>("lvMainItems");
+                list.TapItem(Phone.Menu.ViewModel.MenuItems.First(m => m.Text == text));
+            });
+            WaitUntil(() => Phone.Navigation.CurrentPage != before);
+            return OnMain(() => Phone.Navigation.CurrentPage);
+        }
+
+        /// <summary>A PDF with one page per text, each page drawing its text.</summary>
+        public string MakePdf(string name, params string[] pageTexts)
+        {
+            var path = Path.Combine(Folder, name);
+            using var document = new PdfDocument();
+            foreach (var text in pageTexts)
+            {
+                var page = document.AddPage();
+                using var graphics = XGraphics.FromPdfPage(page);
+                graphics.DrawString(text, new XFont("DejaVu Sans", 20), XBrushes.Black, new XPoint(50, 100));
+            }
+            document.Save(path);
+            return path;
+        }
+
+        public void Dispose()
+        {
+            Console.SetIn(TextReader.Null);
+            Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        }
+
+        class DejaVuFonts : PdfSharp.Fonts.IFontResolver
+        {
+            public PdfSharp.Fonts.FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic) => new PdfSharp.Fonts.FontResolverInfo("DejaVuSans");
+
+            public byte[] GetFont(string faceName) => File.ReadAllBytes("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf");
+        }
+
+        /// <summary>The console's input: the lines a test queued, then the end of input.</summary>
+        class QueueReader : TextReader
+        {
+            readonly Queue<string> _lines;
+
+            public QueueReader(Queue<string> lines) => _lines = lines;
+
+            public override string ReadLine()
+            {
+                lock (_lines)
+                    return _lines.Count > 0 ? _lines.Dequeue() : null;
+            }
+        }
+    }
+}
