@@ -96,11 +96,13 @@ namespace Talnodex.Theta.Tests
             return OnMain(() => Phone.Navigation.CurrentPage);
         }
 
-        /// <summary>A PDF with one page per text, each page drawing its text.</summary>
+        /// <summary>A PDF written without compression, with one page per text, each page drawing its text.</summary>
         public string MakePdf(string name, params string[] pageTexts)
         {
             var path = Path.Combine(Folder, name);
             using var document = new PdfDocument();
+            document.Options.NoCompression = true;
+            document.Options.CompressContentStreams = false;
             foreach (var text in pageTexts)
             {
                 var page = document.AddPage();

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Talnodex.Theta.Models;
 using Talnodex.Theta.Host;
+using Xamarin.Forms;
 using Xunit;
 using MenuItem = Talnodex.Theta.Models.MenuItem;
 using Settings = Talnodex.Theta.Helpers.Settings;
@@ -39,6 +40,60 @@ namespace Talnodex.Theta.Tests
             Assert.Matches(@"  MERGE  02:44:(30|29|28)\n", screen);
             Assert.Contains("  COMPRESS  [purchased]\n", screen);
             Assert.Contains("  LOCK\n", screen);
+        }
+
+        [Fact]
+        public void EachTileOpensItsToolPageAndBackReturnsToTheMenu()
+        {
+            using var session = new Session();
+            var pages = new Dictionary<string, Type>
+            {
+                ["TO PDF"] = typeof(Views.ToPdf.ToPdfPage), ["MERGE"] = typeof(Views.Merge.MergePage),
+                ["COMPRESS"] = typeof(Views.Compress.CompressPage), ["FLATTEN"] = typeof(Views.Flatten.FlattenPage),
+                ["FETCH"] = typeof(Views.Fetch.FetchPage), ["DELETE"] = typeof(Views.Delete.DeletePage),
+                ["ROTATE"] = typeof(Views.Rotate.RotatePage), ["RE-ORDER"] = typeof(Views.Reorder.ReorderPage),
+                ["TO TEXT"] = typeof(Views.ExtractText.ExtractTextPage), ["TO IMAGES"] = typeof(Views.ExtractImage.ExtractImagePage),
+                ["LOCK"] = typeof(Views.Lock.LockPage), ["UNLOCK"] = typeof(Views.Lock.UnlockPage),
+            };
+            foreach (var (tile, type) in pages)
+            {
+                Assert.IsType(type, session.OpenTool(tile));
+                session.Phone.Back().Wait();
+                session.WaitUntil(() => session.Phone.Navigation.CurrentPage is Views.MenuPage);
+            }
+        }
+
+        [Fact]
+        public void RateUsOpensTheStoreAddress()
+        {
+            using var session = new Session();
+            session.OnMain(() => ((IMenuItemController)session.Phone.Menu.ToolbarItems.Single(t => t.Text == "Rate Us")).Activate());
+            Assert.Contains("Open address: https://play.google.com/store/apps/details?id=talnodex.theta", session.Output);
+        }
+
+        [Fact]
+        public void QuitDeletesThePageImagesAndCloses()
+        {
+            using var session = new Session();
+            var pdf = session.MakePdf("pages.pdf", "one", "two", "three");
+            var select = ((TabbedPage)session.OpenTool("FETCH")).Children[0];
+            var viewModel = (ViewModels.AlphaBaseViewModel)select.BindingContext;
+            session.Input.Enqueue(pdf);
+            session.OnMain(() => ((IMenuItemController)select.ToolbarItems.Single(t => t.Text == "Add")).Activate());
+            session.WaitUntil(() => viewModel.ThumbnailPages.Count == 3 && viewModel.ThumbnailPages.All(p => File.Exists(p.ThumbnailPath)));
+            var images = session.OnMain(() => viewModel.ThumbnailPages.Select(p => p.ThumbnailPath).ToList());
+
+            session.Phone.Back().Wait();
+            session.WaitUntil(() => session.Phone.Navigation.CurrentPage is Views.MenuPage);
+            session.Input.Enqueue("no");
+            session.Phone.Back().Wait();
+            Assert.Contains("[Quit] Are you sure you want to quit the app?", session.Output);
+            Assert.All(images, path => Assert.True(File.Exists(path)));
+
+            session.Input.Enqueue("yes");
+            session.Phone.Back().Wait();
+            session.WaitUntil(() => session.Phone.IsClosed);
+            Assert.All(images, path => Assert.False(File.Exists(path)));
         }
     }
 }

@@ -40,6 +40,9 @@ micro.MapGet("/CompressPdf", (string fileName) => files.Try(() =>
     document.Options.FlateEncodeMode = PdfFlateEncodeMode.BestCompression;
     document.Options.EnableCcittCompressionForBilevelImages = true;
     document.Options.UseFlateDecoderForJpegImages = PdfUseFlateDecoderForJpegImages.Automatic;
+    foreach (var stream in document.Internals.GetAllObjects().OfType<PdfDictionary>().Select(d => d.Stream))
+        if (stream != null && !stream.IsFiltered())
+            stream.Zip();
     return files.Save(document, ".pdf");
 }));
 
