@@ -31,6 +31,7 @@ namespace Talnodex.Theta.Tests
             Environment.SetEnvironmentVariable("THETA_SERVICE_URL", Service.Value);
             Console.SetIn(new QueueReader(Input));
             Console.SetOut(TextWriter.Synchronized(_output));
+            Console.SetError(Console.Out);
             Phone = Phone.Start(Path.Combine(Folder, "app"));
             Phone.WaitForMenu();
         }
@@ -113,10 +114,38 @@ namespace Talnodex.Theta.Tests
             return path;
         }
 
+        /// <summary>A PNG of the given size, red with a blue square.</summary>
+        public string MakePng(string name, int width, int height)
+        {
+            var path = Path.Combine(Folder, name);
+            using var bitmap = new SkiaSharp.SKBitmap(width, height);
+            using (var canvas = new SkiaSharp.SKCanvas(bitmap))
+            {
+                canvas.Clear(SkiaSharp.SKColors.Red);
+                canvas.DrawRect(width / 4, height / 4, width / 2, height / 2, new SkiaSharp.SKPaint { Color = SkiaSharp.SKColors.Blue });
+            }
+            using var file = File.Create(path);
+            bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Png, 100);
+            return path;
+        }
+
+        /// <summary>Converts a file of the test's folder with LibreOffice (for a .docx, or a PDF with a form).</summary>
+        public string Convert(string path, string format)
+        {
+            var start = new ProcessStartInfo("soffice") { ArgumentList = { "-env:UserInstallation=file://" + Path.Combine(Folder, "profile"), "--headless", "--convert-to", format, "--outdir", Folder, path }, RedirectStandardOutput = true };
+            Process.Start(start).WaitForExit();
+            return Path.Combine(Folder, Path.GetFileNameWithoutExtension(path) + "." + format.Split(':')[0]);
+        }
+
+        /// <summary>The first element of type T in the page's tree.</summary>
+        public static T Find<T>(Element root) where T : Element =>
+            root as T ?? ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
+
         public void Dispose()
         {
             Console.SetIn(TextReader.Null);
             Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
         }
 
         class DejaVuFonts : PdfSharp.Fonts.IFontResolver

@@ -11,6 +11,7 @@ var builder = WebApplication.CreateBuilder(args);
 if (string.IsNullOrEmpty(builder.Configuration["urls"]))
     builder.WebHost.UseUrls("http://127.0.0.1:5080");
 var app = builder.Build();
+PdfSharp.Fonts.GlobalFontSettings.FontResolver = new DejaVuFonts();
 var files = new FileStore(builder.Configuration["files"] ?? Path.Combine(Path.GetTempPath(), "PdfService"));
 
 var micro = app.MapGroup("/Micro");
@@ -50,6 +51,7 @@ micro.MapGet("/FlattenPdf", (string fileName) => files.Try(() =>
 {
     using var document = files.Open(fileName, PdfDocumentOpenMode.Modify);
     document.Flatten();
+    FileStore.DrawFieldsIntoPages(document);
     return files.Save(document, ".pdf");
 }));
 
@@ -188,6 +190,58 @@ class FileStore
         return name;
     }
 
+    /// <summary>
+    /// Makes each field page content after PDFsharp's Flatten: a field's text value is drawn where the
+    /// field is, any other field's appearance is drawn there; then the widgets and the form are dropped.
+    /// </summary>
+    public static void DrawFieldsIntoPages(PdfDocument document)
+    {
+        foreach (var page in document.Pages)
+        {
+            var annotations = page.Elements.GetArray("/Annots");
+            if (annotations == null)
+                continue;
+            var kept = new PdfArray(document);
+            var appearances = new System.Text.StringBuilder();
+            var resources = page.Elements.GetDictionary("/Resources") ?? new PdfDictionary(document);
+            var xObjects = resources.Elements.GetDictionary("/XObject") ?? new PdfDictionary(document);
+            page.Elements["/Resources"] = resources;
+            resources.Elements["/XObject"] = xObjects;
+            var widgets = Enumerable.Range(0, annotations.Elements.Count).Select(i => (Item: annotations.Elements[i], Widget: annotations.Elements.GetDictionary(i))).ToList();
+            using (var graphics = PdfSharp.Drawing.XGraphics.FromPdfPage(page, PdfSharp.Drawing.XGraphicsPdfPageOptions.Append))
+            {
+                foreach (var (item, widget) in widgets)
+                {
+                    if (widget?.Elements.GetName("/Subtype") != "/Widget")
+                    {
+                        kept.Elements.Add(item);
+                        continue;
+                    }
+                    var rect = widget.Elements.GetRectangle("/Rect");
+                    var area = new PdfSharp.Drawing.XRect(rect.X1, page.Height.Point - rect.Y2, rect.Width, rect.Height);
+                    var value = (widget.Elements["/V"] ?? widget.Elements.GetDictionary("/Parent")?.Elements["/V"]) as PdfString;
+                    if (value != null)
+                    {
+                        var size = System.Text.RegularExpressions.Regex.Match(widget.Elements.GetString("/DA") ?? "", @"([\d.]+)\s+Tf");
+                        var font = new PdfSharp.Drawing.XFont("DejaVu Sans", size.Success && double.Parse(size.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0
+                            ? double.Parse(size.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 10);
+                        graphics.DrawString(value.Value, font, PdfSharp.Drawing.XBrushes.Black, area, PdfSharp.Drawing.XStringFormats.CenterLeft);
+                    }
+                    else if (widget.Elements.GetDictionary("/AP")?.Elements["/N"] is PdfSharp.Pdf.Advanced.PdfReference { Value: PdfDictionary { Stream: not null } form } appearance)
+                    {
+                        var box = form.Elements.GetRectangle("/BBox");
+                        var name = "/Field" + appearances.Length;
+                        xObjects.Elements[name] = appearance;
+                        appearances.Append(System.FormattableString.Invariant($"q 1 0 0 1 {rect.X1 - box.X1} {rect.Y1 - box.Y1} cm {name} Do Q\n"));
+                    }
+                }
+            }
+            page.Contents.AppendContent().CreateStream(System.Text.Encoding.ASCII.GetBytes(appearances.ToString()));
+            page.Elements["/Annots"] = kept;
+        }
+        document.Internals.Catalog.Elements.Remove("/AcroForm");
+    }
+
     /// <summary>A new PDF of the given pages (1-based) of the stored one, in the order given.</summary>
     public string Pick(string name, List<int> pages)
     {
@@ -249,4 +303,18 @@ class FileStore
             return "";
         }
     }
+}
+
+/// <summary>Gives PDFsharp the machine's DejaVu fonts (fonts-dejavu-core) for any family asked for.</summary>
+class DejaVuFonts : PdfSharp.Fonts.IFontResolver
+{
+    public PdfSharp.Fonts.FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic)
+    {
+        var family = familyName.Contains("Courier", StringComparison.OrdinalIgnoreCase) || familyName.Contains("Mono", StringComparison.OrdinalIgnoreCase) ? "DejaVuSansMono"
+            : familyName.Contains("Times", StringComparison.OrdinalIgnoreCase) || familyName.Contains("Serif", StringComparison.OrdinalIgnoreCase) ? "DejaVuSerif"
+            : "DejaVuSans";
+        return new PdfSharp.Fonts.FontResolverInfo(family + (bold ? "-Bold" : ""), false, italic);
+    }
+
+    public byte[] GetFont(string faceName) => File.ReadAllBytes($"/usr/share/fonts/truetype/dejavu/{faceName}.ttf");
 }
