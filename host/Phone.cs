@@ -38,8 +38,11 @@ namespace Talnodex.Theta.Host
             CrossSettings.FilePath = Path.Combine(appFolder, "settings.json");
 
             var phone = Current = new Phone();
-            MainLoop.Invoke(() =>
+            MainLoop.Invoke(async () =>
             {
+                // A new start has no popup open.
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                    await PopupNavigation.Instance.PopAsync();
                 phone.App = new App();
                 phone.Navigation.Pushed += (sender, e) => phone.OnPushed(e.Page);
                 phone.Navigation.Popped += (sender, e) => phone.OnPopped(e.Page);

@@ -137,9 +137,17 @@ namespace Talnodex.Theta.Tests
             return Path.Combine(Folder, Path.GetFileNameWithoutExtension(path) + "." + format.Split(':')[0]);
         }
 
-        /// <summary>The first element of type T in the page's tree.</summary>
-        public static T Find<T>(Element root) where T : Element =>
-            root as T ?? ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
+        /// <summary>The elements of type T in the page's tree, in order.</summary>
+        public static IEnumerable<T> FindAll<T>(Element root) where T : Element =>
+            (root is T found ? new[] { found } : new T[0]).Concat(((IElementController)root).LogicalChildren.SelectMany(FindAll<T>));
+
+        public static T Find<T>(Element root) where T : Element => FindAll<T>(root).First();
+
+        /// <summary>A user's tap on the button with this text.</summary>
+        public void Tap(Element root, string text) => OnMain(() => ((IButtonController)FindAll<Button>(root).Single(b => b.Text == text)).SendClicked());
+
+        /// <summary>A user's tap on the toolbar item with this text.</summary>
+        public void Toolbar(Page page, string text) => OnMain(() => ((IMenuItemController)page.ToolbarItems.Single(t => t.Text == text)).Activate());
 
         public void Dispose()
         {
