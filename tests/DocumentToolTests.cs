@@ -11,17 +11,6 @@ namespace Talnodex.Theta.Tests
 {
     public class DocumentToolTests
     {
-        /// <summary>Taps the page's + with the picker answering path, and waits for the row to end.</summary>
-        static FileItem RunTool(Session session, Page page, string path)
-        {
-            var viewModel = (AlphaBaseViewModel)page.BindingContext;
-            var count = session.OnMain(() => viewModel.Items.Count);
-            session.Input.Enqueue(path);
-            session.OnMain(() => page.FindByName<FloatingActionButtonView>("fab").SendClicked());
-            session.WaitUntil(() => viewModel.Items.Count > count);
-            return session.OnMain(() => viewModel.Items.First());
-        }
-
         static string Text(string pdf)
         {
             using var document = PdfDocument.Open(pdf);
@@ -35,7 +24,7 @@ namespace Talnodex.Theta.Tests
             string Convert(Func<Session, string> input)
             {
                 using var session = new Session();
-                var item = RunTool(session, session.OpenTool("TO PDF"), input(session));
+                var item = session.RunTool(session.OpenTool("TO PDF"), input(session));
                 Assert.Equal(FileStatus.Done, item.FileStatus);
                 return item.Output.FilePath;
             }
@@ -77,7 +66,7 @@ namespace Talnodex.Theta.Tests
             foreach (var name in new[] { "first", "second", "third" })
             {
                 session.Input.Enqueue(session.MakePdf(name + ".pdf", name + " page"));
-                session.OnMain(() => ((IMenuItemController)select.ToolbarItems.Single(t => t.Text == "Add")).Activate());
+                session.Toolbar(select, "Add");
             }
             session.WaitUntil(() => viewModel.MergeItems.Count == 3);
             var list = Session.Find<RadListView>(select);
@@ -98,7 +87,7 @@ namespace Talnodex.Theta.Tests
             using var session = new Session();
             var merge = (TabbedPage)session.OpenTool("MERGE");
             session.Input.Enqueue(session.MakePdf("only.pdf", "only"));
-            session.OnMain(() => ((IMenuItemController)merge.Children[0].ToolbarItems.Single(t => t.Text == "Add")).Activate());
+            session.Toolbar(merge.Children[0], "Add");
             session.OnMain(() => merge.Children[0].FindByName<FloatingActionButtonView>("fabProcess").SendClicked());
             session.WaitUntil(() => session.Output.Contains("You need select at least 2 files"));
             Assert.Equal(merge.Children[0], merge.CurrentPage);
@@ -109,7 +98,7 @@ namespace Talnodex.Theta.Tests
         {
             using var session = new Session();
             var input = session.MakePdf("big.pdf", Enumerable.Range(1, 20).Select(i => new string('x', 40) + i).ToArray());
-            var item = RunTool(session, session.OpenTool("COMPRESS"), input);
+            var item = session.RunTool(session.OpenTool("COMPRESS"), input);
             Assert.Equal(FileStatus.Done, item.FileStatus);
             Assert.True(new System.IO.FileInfo(item.Output.FilePath).Length < new System.IO.FileInfo(input).Length);
             Assert.Equal(20, PdfReader.Open(item.Output.FilePath, PdfDocumentOpenMode.Import).PageCount);
@@ -124,7 +113,7 @@ namespace Talnodex.Theta.Tests
             var form = session.Convert(html, "pdf:writer_pdf_Export");
             Assert.Single(PdfReader.Open(form, PdfDocumentOpenMode.Import).AcroForm.Fields.Names);
 
-            var item = RunTool(session, session.OpenTool("FLATTEN"), form);
+            var item = session.RunTool(session.OpenTool("FLATTEN"), form);
             Assert.Equal(FileStatus.Done, item.FileStatus);
             var flat = PdfReader.Open(item.Output.FilePath, PdfDocumentOpenMode.Import);
             Assert.False(flat.Internals.Catalog.Elements.ContainsKey("/AcroForm"));
@@ -136,7 +125,7 @@ namespace Talnodex.Theta.Tests
         public void ToTextWritesEachPagesText()
         {
             using var session = new Session();
-            var item = RunTool(session, session.OpenTool("TO TEXT"), session.MakePdf("words.pdf", "Alpha words", "Beta words"));
+            var item = session.RunTool(session.OpenTool("TO TEXT"), session.MakePdf("words.pdf", "Alpha words", "Beta words"));
             Assert.Equal(FileStatus.Done, item.FileStatus);
             Assert.Equal(".txt", item.Output.Extension);
             Assert.Matches("Alpha words\\s+Beta words", File.ReadAllText(item.Output.FilePath));
@@ -156,7 +145,7 @@ namespace Talnodex.Theta.Tests
                 }
                 document.Save(pdf);
             }
-            var item = RunTool(session, session.OpenTool("TO IMAGES"), pdf);
+            var item = session.RunTool(session.OpenTool("TO IMAGES"), pdf);
             Assert.Equal(FileStatus.Done, item.FileStatus);
             using var zip = System.IO.Compression.ZipFile.OpenRead(item.Output.FilePath);
             Assert.Equal(2, zip.Entries.Count);
@@ -168,7 +157,7 @@ namespace Talnodex.Theta.Tests
             using var session = new Session();
             var input = Path.Combine(session.Folder, "broken.pdf");
             File.WriteAllText(input, "%PDF-1.4 this is not a PDF");
-            var item = RunTool(session, session.OpenTool("FLATTEN"), input);
+            var item = session.RunTool(session.OpenTool("FLATTEN"), input);
             Assert.Equal(FileStatus.ConvertFailed, item.FileStatus);
             Assert.Equal("Conversion failed", item.DisplayDetail);
         }

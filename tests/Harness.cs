@@ -78,9 +78,10 @@ namespace Talnodex.Theta.Tests
             }
         }
 
-        public T OnMain<T>(Func<T> func) => Phone.MainLoop.Invoke(func).Result;
+        /// <summary>Runs func on the main thread, as the app's code runs (at once when already there).</summary>
+        public T OnMain<T>(Func<T> func) => Phone.MainLoop.IsCurrent ? func() : Phone.MainLoop.Invoke(func).Result;
 
-        public void OnMain(Action action) => Phone.MainLoop.Invoke(action).Wait();
+        public void OnMain(Action action) => OnMain(() => { action(); return true; });
 
         public void WaitUntil(Func<bool> condition, double seconds = 120) => Phone.WaitUntil(condition, seconds);
 
@@ -142,6 +143,17 @@ namespace Talnodex.Theta.Tests
             (root is T found ? new[] { found } : new T[0]).Concat(((IElementController)root).LogicalChildren.SelectMany(FindAll<T>));
 
         public static T Find<T>(Element root) where T : Element => FindAll<T>(root).First();
+
+        /// <summary>Taps the tool page's + with the picker answering path, and waits for the new row.</summary>
+        public Talnodex.Theta.Models.FileItem RunTool(Page page, string path)
+        {
+            var viewModel = (Talnodex.Theta.ViewModels.AlphaBaseViewModel)page.BindingContext;
+            var count = OnMain(() => viewModel.Items.Count);
+            Input.Enqueue(path);
+            OnMain(() => page.FindByName<Talnodex.Theta.Renderers.View.FloatingActionButtonView>("fab").SendClicked());
+            WaitUntil(() => viewModel.Items.Count > count);
+            return OnMain(() => viewModel.Items.First());
+        }
 
         /// <summary>A user's tap on the button with this text.</summary>
         public void Tap(Element root, string text) => OnMain(() => ((IButtonController)FindAll<Button>(root).Single(b => b.Text == text)).SendClicked());

@@ -67,7 +67,7 @@ namespace Talnodex.Theta.Tests
         public void RateUsOpensTheStoreAddress()
         {
             using var session = new Session();
-            session.OnMain(() => ((IMenuItemController)session.Phone.Menu.ToolbarItems.Single(t => t.Text == "Rate Us")).Activate());
+            session.Toolbar(session.Phone.Menu, "Rate Us");
             Assert.Contains("Open address: https://play.google.com/store/apps/details?id=talnodex.theta", session.Output);
         }
 
@@ -79,7 +79,7 @@ namespace Talnodex.Theta.Tests
             var select = ((TabbedPage)session.OpenTool("FETCH")).Children[0];
             var viewModel = (ViewModels.AlphaBaseViewModel)select.BindingContext;
             session.Input.Enqueue(pdf);
-            session.OnMain(() => ((IMenuItemController)select.ToolbarItems.Single(t => t.Text == "Add")).Activate());
+            session.Toolbar(select, "Add");
             session.WaitUntil(() => viewModel.ThumbnailPages.Count == 3 && viewModel.ThumbnailPages.All(p => File.Exists(p.ThumbnailPath)));
             var images = session.OnMain(() => viewModel.ThumbnailPages.Select(p => p.ThumbnailPath).ToList());
 

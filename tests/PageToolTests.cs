@@ -19,13 +19,10 @@ namespace Talnodex.Theta.Tests
             var select = tool.Children[0];
             var viewModel = (AlphaBaseViewModel)tool.BindingContext;
             session.Input.Enqueue(session.MakePdf("pages.pdf", pages));
-            Toolbar(session, select, "Add");
+            session.Toolbar(select, "Add");
             session.WaitUntil(() => viewModel.ThumbnailPages.Count == pages.Length && viewModel.ThumbnailPages.All(p => File.Exists(p.ThumbnailPath)));
             return (tool, select, viewModel);
         }
-
-        static void Toolbar(Session session, Page page, string text) =>
-            session.OnMain(() => ((IMenuItemController)page.ToolbarItems.Single(t => t.Text == text)).Activate());
 
         static FileItem Send(Session session, (TabbedPage Tool, Page Select, AlphaBaseViewModel ViewModel) tool)
         {
@@ -56,12 +53,12 @@ namespace Talnodex.Theta.Tests
             session.OnMain(() => list.TapItem(tool.ViewModel.ThumbnailPages[1]));
             Assert.Equal("Select  [1]", tool.ViewModel.Title);
             Assert.True(tool.ViewModel.ThumbnailPages[1].IsSelected);
-            Toolbar(session, tool.Select, "Select All");
+            session.Toolbar(tool.Select, "Select All");
             Assert.Equal("Select  [3]", tool.ViewModel.Title);
             session.OnMain(() => list.TapItem(tool.ViewModel.ThumbnailPages[0]));
             Assert.Equal("Select  [2]", tool.ViewModel.Title);
             Assert.False(tool.ViewModel.ThumbnailPages[0].IsSelected);
-            Toolbar(session, tool.Select, "Unselect All");
+            session.Toolbar(tool.Select, "Unselect All");
             Assert.Equal("Select", tool.ViewModel.Title);
             Assert.DoesNotContain(tool.ViewModel.ThumbnailPages, p => p.IsSelected);
 
@@ -74,7 +71,7 @@ namespace Talnodex.Theta.Tests
         {
             using var session = new Session();
             var tool = LoadPages(session, "FETCH", "one", "two", "three");
-            Toolbar(session, tool.Select, "Select All");
+            session.Toolbar(tool.Select, "Select All");
             session.OnMain(() => tool.Select.FindByName<SfListView>("lvThumbnails").TapItem(tool.ViewModel.ThumbnailPages[1]));
             Assert.Equal("one|three", Texts(Send(session, tool).Output.FilePath));
         }
@@ -87,12 +84,12 @@ namespace Talnodex.Theta.Tests
             var fab = tool.Select.FindByName<FloatingActionButtonView>("fabProcess");
             session.OnMain(() => fab.SendClicked());
             Assert.Contains("You need select at least 1 page", session.Output);
-            Toolbar(session, tool.Select, "Select All");
+            session.Toolbar(tool.Select, "Select All");
             session.OnMain(() => fab.SendClicked());
             Assert.Contains("You can't delete all pages", session.Output);
             Assert.Equal(tool.Select, tool.Tool.CurrentPage);
 
-            Toolbar(session, tool.Select, "Unselect All");
+            session.Toolbar(tool.Select, "Unselect All");
             session.OnMain(() => tool.Select.FindByName<SfListView>("lvThumbnails").TapItem(tool.ViewModel.ThumbnailPages[1]));
             Assert.Equal("one|three", Texts(Send(session, tool).Output.FilePath));
         }
@@ -104,10 +101,10 @@ namespace Talnodex.Theta.Tests
             var tool = LoadPages(session, "ROTATE", "one", "two", "three");
             var list = tool.Select.FindByName<SfListView>("lvThumbnails");
             session.OnMain(() => list.TapItem(tool.ViewModel.ThumbnailPages[0]));
-            Toolbar(session, tool.Select, "Rotate Right");
+            session.Toolbar(tool.Select, "Rotate Right");
             session.OnMain(() => list.TapItem(tool.ViewModel.ThumbnailPages[2]));
-            Toolbar(session, tool.Select, "Rotate Left");
-            Toolbar(session, tool.Select, "Rotate Left");
+            session.Toolbar(tool.Select, "Rotate Left");
+            session.Toolbar(tool.Select, "Rotate Left");
             Assert.Equal(new double[] { 90, 0, -180 }, tool.ViewModel.ThumbnailPages.Select(p => p.Degree));
 
             var result = PdfReader.Open(Send(session, tool).Output.FilePath, PdfDocumentOpenMode.Import);
@@ -132,7 +129,7 @@ namespace Talnodex.Theta.Tests
             session.OnMain(() => session.Phone.Navigation.PushAsync(crop));
             var viewModel = (AlphaBaseViewModel)crop.BindingContext;
             session.Input.Enqueue(session.MakePdf("pages.pdf", "one", "two"));
-            Toolbar(session, crop, "Add");
+            session.Toolbar(crop, "Add");
             session.WaitUntil(() => viewModel.ThumbnailPages.Count == 2 && viewModel.ThumbnailPages.All(p => File.Exists(p.ThumbnailPath)));
             var page = viewModel.ThumbnailPages[0];
             var before = page.ThumbnailPath;

@@ -50,8 +50,11 @@ micro.MapGet("/CompressPdf", (string fileName) => files.Try(() =>
 micro.MapGet("/FlattenPdf", (string fileName) => files.Try(() =>
 {
     using var document = files.Open(fileName, PdfDocumentOpenMode.Modify);
-    document.Flatten();
-    FileStore.DrawFieldsIntoPages(document);
+    if (document.Internals.Catalog.Elements.ContainsKey("/AcroForm"))
+    {
+        document.Flatten();
+        FileStore.DrawFieldsIntoPages(document);
+    }
     return files.Save(document, ".pdf");
 }));
 
