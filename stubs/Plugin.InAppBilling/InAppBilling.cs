@@ -51,7 +51,8 @@ namespace Plugin.InAppBilling
         /// <summary>False unless a test's own call sets it: then a purchase is approved and kept.</summary>
         public static bool ApprovePurchases { get; set; }
 
-        internal static readonly List<InAppBillingPurchase> Purchases = new List<InAppBillingPurchase>();
+        /// <summary>What was bought while ApprovePurchases was set.</summary>
+        public static readonly List<InAppBillingPurchase> Purchases = new List<InAppBillingPurchase>();
 
         public static IInAppBilling Current => _current ?? (_current = new UnpaidBilling());
 
