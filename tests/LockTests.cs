@@ -42,6 +42,14 @@ namespace Talnodex.Theta.Tests
             return Popup<PasswordSelectorPage>(session);
         }
 
+        /// <summary>Opens the password manager from the tool's toolbar.</summary>
+        static Page OpenManager(Session session, Page tool)
+        {
+            session.Toolbar(tool, "Password Manager");
+            session.WaitUntil(() => session.Phone.Navigation.CurrentPage is PasswordManagerPage);
+            return session.Phone.Navigation.CurrentPage;
+        }
+
         static FileItem Result(Session session, Page tool)
         {
             var viewModel = (AlphaBaseViewModel)tool.BindingContext;
@@ -95,9 +103,7 @@ namespace Talnodex.Theta.Tests
         {
             using var session = new Session();
             var tool = session.OpenTool("UNLOCK");
-            session.Toolbar(tool, "Password Manager");
-            session.WaitUntil(() => session.Phone.Navigation.CurrentPage is PasswordManagerPage);
-            session.Toolbar(session.Phone.Navigation.CurrentPage, "Add");
+            session.Toolbar(OpenManager(session, tool), "Add");
             Create(session, Popup<CreatePasswordPage>(session), "Old", "guess", "guess");
             session.Phone.Back().Wait();
             session.WaitUntil(() => session.Phone.Navigation.CurrentPage == tool);
@@ -117,9 +123,7 @@ namespace Talnodex.Theta.Tests
         {
             using var session = new Session();
             var tool = session.OpenTool("LOCK");
-            session.Toolbar(tool, "Password Manager");
-            session.WaitUntil(() => session.Phone.Navigation.CurrentPage is PasswordManagerPage);
-            var manager = session.Phone.Navigation.CurrentPage;
+            var manager = OpenManager(session, tool);
             session.Toolbar(manager, "Add");
             Create(session, Popup<CreatePasswordPage>(session), "Home", "a", "b");
             session.WaitUntil(() => Saved.Count == 1);
@@ -140,9 +144,7 @@ namespace Talnodex.Theta.Tests
         {
             using var session = new Session();
             var tool = session.OpenTool("LOCK");
-            session.Toolbar(tool, "Password Manager");
-            session.WaitUntil(() => session.Phone.Navigation.CurrentPage is PasswordManagerPage);
-            var manager = session.Phone.Navigation.CurrentPage;
+            var manager = OpenManager(session, tool);
             var viewModel = (CredentialViewModel)manager.BindingContext;
             foreach (var name in new[] { "Home", "Work" })
             {
