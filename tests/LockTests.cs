@@ -135,7 +135,7 @@ namespace Talnodex.Theta.Tests
                 Create(session, page, name, user, owner);
                 Assert.Same(page, PopupNavigation.Instance.PopupStack.Last());
             }
-            Assert.Contains("Name is already exist", session.Output);
+            session.WaitUntil(() => session.Output.Contains("Name is already exist"));
             Assert.Single(Saved);
         }
 

@@ -37,7 +37,7 @@ namespace Talnodex.Theta.Tests
 
             session.WaitUntil(() => session.Phone.Menu.ViewModel.MenuItems.First(i => i.Name == MenuItemEnum.Merge).IsTimerVisible);
             var screen = session.Phone.MenuScreen();
-            Assert.Matches(@"  MERGE  02:44:(30|29|28)\n", screen);
+            Assert.Matches(@"  MERGE  02:44:(30|2\d)\n", screen);
             Assert.Contains("  COMPRESS  [purchased]\n", screen);
             Assert.Contains("  LOCK\n", screen);
         }

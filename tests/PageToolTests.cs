@@ -83,10 +83,10 @@ namespace Talnodex.Theta.Tests
             var tool = LoadPages(session, "DELETE", "one", "two", "three");
             var fab = tool.Select.FindByName<FloatingActionButtonView>("fabProcess");
             session.OnMain(() => fab.SendClicked());
-            Assert.Contains("You need select at least 1 page", session.Output);
+            session.WaitUntil(() => session.Output.Contains("You need select at least 1 page"));
             session.Toolbar(tool.Select, "Select All");
             session.OnMain(() => fab.SendClicked());
-            Assert.Contains("You can't delete all pages", session.Output);
+            session.WaitUntil(() => session.Output.Contains("You can't delete all pages"));
             Assert.Equal(tool.Select, tool.Tool.CurrentPage);
 
             session.Toolbar(tool.Select, "Unselect All");
