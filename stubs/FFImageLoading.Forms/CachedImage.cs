@@ -9,7 +9,6 @@ namespace FFImageLoading.Work
 {
     public interface ITransformation
     {
-        string Key { get; }
     }
 }
 
@@ -27,7 +26,6 @@ namespace FFImageLoading.Transformations
         public double Degrees { get; set; }
         public bool CCW { get; set; }
         public bool Resize { get; set; }
-        public string Key => $"RotateTransformation,degrees={Degrees},ccw={CCW},resize={Resize}";
     }
 
     public class TintTransformation : ITransformation
@@ -45,7 +43,6 @@ namespace FFImageLoading.Transformations
         public int B { get; set; }
         public int A { get; set; }
         public bool EnableSolidColor { get; set; }
-        public string Key => $"TintTransformation,R={R},G={G},B={B},A={A},solid={EnableSolidColor}";
     }
 }
 

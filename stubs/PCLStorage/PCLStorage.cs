@@ -97,12 +97,9 @@ namespace PCLStorage
         {
             if (File.Exists(newPath))
             {
-                if (collisionOption == NameCollisionOption.FailIfExists)
+                if (collisionOption != NameCollisionOption.ReplaceExisting)
                     throw new IOException("File already exists: " + newPath);
-                if (collisionOption == NameCollisionOption.GenerateUniqueName)
-                    newPath = DiskFolder.UniquePath(System.IO.Path.GetDirectoryName(newPath), System.IO.Path.GetFileName(newPath));
-                else
-                    File.Delete(newPath);
+                File.Delete(newPath);
             }
             File.Move(Path, newPath);
             Path = newPath;
@@ -156,8 +153,6 @@ namespace PCLStorage
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default)
         {
             var path = Target(desiredName, option, Directory.Exists(System.IO.Path.Combine(Path, desiredName)));
-            if (option == CreationCollisionOption.ReplaceExisting && Directory.Exists(path))
-                Directory.Delete(path, true);
             Directory.CreateDirectory(path);
             return Task.FromResult<IFolder>(new DiskFolder(path));
         }

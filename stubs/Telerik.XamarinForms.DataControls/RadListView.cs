@@ -26,10 +26,6 @@ namespace Telerik.XamarinForms.DataControls.ListView
         public double HorizontalItemSpacing { get; set; }
     }
 
-    public class ListViewLinearLayout : ListViewLayoutBase
-    {
-    }
-
     public class ListViewGridLayout : ListViewLayoutBase
     {
         public int SpanCount { get; set; } = 1;
@@ -71,7 +67,7 @@ namespace Telerik.XamarinForms.DataControls
         public ListViewItemStyle ItemStyle { get; set; }
         public ListViewItemStyle SelectedItemStyle { get; set; }
         public ListViewItemStyle PressedItemStyle { get; set; }
-        public ListViewLayoutBase LayoutDefinition { get; set; } = new ListViewLinearLayout();
+        public ListViewLayoutBase LayoutDefinition { get; set; }
         public SelectionMode SelectionMode { get; set; } = SelectionMode.Single;
         public bool IsItemSwipeEnabled { get; set; }
         public bool IsItemsReorderEnabled { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for Telerik's RadSideDrawer (not served): a Forms view that shows its main content and
-// holds its drawer content, length, fade and open state; setting IsOpen raises DrawerOpening and
-// DrawerOpened, or DrawerClosing and DrawerClosed, as the drawer would. Nothing is animated.
+// holds its drawer content, length, fade and open state; setting IsOpen raises DrawerOpening, or
+// DrawerClosed, as the drawer would. Nothing is animated.
 using System;
 using Xamarin.Forms;
 
@@ -44,15 +44,15 @@ namespace Telerik.XamarinForms.Primitives
             {
                 if (_isOpen == value)
                     return;
-                (value ? DrawerOpening : DrawerClosing)?.Invoke(this, EventArgs.Empty);
+                if (value)
+                    DrawerOpening?.Invoke(this, EventArgs.Empty);
                 _isOpen = value;
-                (value ? DrawerOpened : DrawerClosed)?.Invoke(this, EventArgs.Empty);
+                if (!value)
+                    DrawerClosed?.Invoke(this, EventArgs.Empty);
             }
         }
 
         public event EventHandler DrawerOpening;
-        public event EventHandler DrawerOpened;
-        public event EventHandler DrawerClosing;
         public event EventHandler DrawerClosed;
 
         protected override void OnBindingContextChanged()
