@@ -110,7 +110,7 @@ namespace Talnodex.Theta.Tests
 
             var selector = Pick(session, tool, LockedPdf(session));
             var list = selector.FindByName<ListViewEx>("lvCredentials");
-            session.WaitUntil(() => list.IsVisible);
+            session.WaitUntil(() => list.IsVisible && ((ITemplatedItemsView<Cell>)list).TemplatedItems.Count == 1);
             session.OnMain(() => list.NotifyRowTapped(0, null));
 
             var item = Result(session, tool);

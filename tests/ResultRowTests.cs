@@ -15,9 +15,10 @@ namespace Talnodex.Theta.Tests
         /// <summary>Taps the info icon of the list's first row and returns the drawer's option titles.</summary>
         static List<string> OpenOptions(Session session, Page page)
         {
+            var list = page.FindByName<ListViewEx>("lvItems");
+            session.WaitUntil(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Count > 0);
             session.OnMain(() =>
             {
-                var list = page.FindByName<ListViewEx>("lvItems");
                 var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0];
                 var icon = Session.FindAll<IconView>(cell.View).Single(i => i.GestureRecognizers.Count > 0);
                 ((TapGestureRecognizer)icon.GestureRecognizers[0]).SendTapped(icon);
