@@ -109,9 +109,18 @@ namespace Talnodex.Theta.Tests
         {
             using var session = new Session();
             var html = Path.Combine(session.Folder, "form.html");
-            File.WriteAllText(html, "<html><body><form><input type=\"text\" name=\"name\" value=\"Alice Smith\"></form></body></html>");
+            File.WriteAllText(html, "<html><body><form><input type=\"checkbox\" name=\"agree\" checked><input type=\"text\" name=\"name\" value=\"Alice Smith\"></form></body></html>");
             var form = session.Convert(html, "pdf:writer_pdf_Export");
-            Assert.Single(PdfReader.Open(form, PdfDocumentOpenMode.Import).AcroForm.Fields.Names);
+            byte[] tick;
+            using (var document = PdfReader.Open(form, PdfDocumentOpenMode.Modify))
+            {
+                // LibreOffice marks the box /Yes but names its ticked appearance /on: made consistent, as a form editor writes it.
+                var box = (PdfSharp.Pdf.PdfDictionary)document.AcroForm.Fields["agree"];
+                box.Elements["/AS"] = box.Elements["/V"] = new PdfSharp.Pdf.PdfName("/on");
+                tick = box.Elements.GetDictionary("/AP").Elements.GetDictionary("/N").Elements.GetDictionary("/on").Stream.UnfilteredValue;
+                Assert.Equal(2, document.AcroForm.Fields.Names.Length);
+                document.Save(form);
+            }
 
             var item = session.RunTool(session.OpenTool("FLATTEN"), form);
             Assert.Equal(FileStatus.Done, item.FileStatus);
@@ -119,6 +128,8 @@ namespace Talnodex.Theta.Tests
             Assert.False(flat.Internals.Catalog.Elements.ContainsKey("/AcroForm"));
             Assert.Empty(flat.Pages[0].Annotations);
             Assert.Contains("Alice Smith", Text(item.Output.FilePath));
+            var drawn = flat.Pages[0].Resources.Elements.GetDictionary("/XObject").Elements.Values;
+            Assert.Contains(drawn, x => ((PdfSharp.Pdf.Advanced.PdfReference)x).Value is PdfSharp.Pdf.PdfDictionary { Stream: not null } d && d.Stream.UnfilteredValue.SequenceEqual(tick));
         }
 
         [Fact]

@@ -195,7 +195,8 @@ class FileStore
 
     /// <summary>
     /// Makes each field page content after PDFsharp's Flatten: a field's text value is drawn where the
-    /// field is, any other field's appearance is drawn there; then the widgets and the form are dropped.
+    /// field is, any other field's appearance (a checkbox's or radio button's, the one of its state) is
+    /// drawn there; then the widgets and the form are dropped.
     /// </summary>
     public static void DrawFieldsIntoPages(PdfDocument document)
     {
@@ -223,6 +224,8 @@ class FileStore
                     var rect = widget.Elements.GetRectangle("/Rect");
                     var area = new PdfSharp.Drawing.XRect(rect.X1, page.Height.Point - rect.Y2, rect.Width, rect.Height);
                     var value = (widget.Elements["/V"] ?? widget.Elements.GetDictionary("/Parent")?.Elements["/V"]) as PdfString;
+                    var states = widget.Elements.GetDictionary("/AP")?.Elements.GetDictionary("/N");
+                    var normal = states is { Stream: null } ? states.Elements[widget.Elements.GetName("/AS")] : widget.Elements.GetDictionary("/AP")?.Elements["/N"];
                     if (value != null)
                     {
                         var size = System.Text.RegularExpressions.Regex.Match(widget.Elements.GetString("/DA") ?? "", @"([\d.]+)\s+Tf");
@@ -230,7 +233,7 @@ class FileStore
                             ? double.Parse(size.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 10);
                         graphics.DrawString(value.Value, font, PdfSharp.Drawing.XBrushes.Black, area, PdfSharp.Drawing.XStringFormats.CenterLeft);
                     }
-                    else if (widget.Elements.GetDictionary("/AP")?.Elements["/N"] is PdfSharp.Pdf.Advanced.PdfReference { Value: PdfDictionary { Stream: not null } form } appearance)
+                    else if (normal is PdfSharp.Pdf.Advanced.PdfReference { Value: PdfDictionary { Stream: not null } form } appearance)
                     {
                         var box = form.Elements.GetRectangle("/BBox");
                         var name = "/Field" + appearances.Length;
