@@ -9,13 +9,13 @@ using System.Threading.Tasks;
 
 namespace PCLStorage
 {
-    public enum CreationCollisionOption { GenerateUniqueName, ReplaceExisting, FailIfExists, OpenIfExists }
+    public enum CreationCollisionOption { GenerateUniqueName, OpenIfExists }
 
-    public enum NameCollisionOption { GenerateUniqueName, ReplaceExisting, FailIfExists }
+    public enum NameCollisionOption { ReplaceExisting }
 
-    public enum FileAccess { Read, ReadAndWrite }
+    public enum FileAccess { ReadAndWrite }
 
-    public enum ExistenceCheckResult { NotFound, FileExists, FolderExists }
+    public enum ExistenceCheckResult { NotFound, FileExists }
 
     public interface IFile
     {
@@ -28,8 +28,6 @@ namespace PCLStorage
 
     public interface IFolder
     {
-        string Name { get; }
-        string Path { get; }
         Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default);
         Task<IFile> GetFileAsync(string name, CancellationToken cancellationToken = default);
         Task<IList<IFile>> GetFilesAsync(CancellationToken cancellationToken = default);
@@ -79,10 +77,7 @@ namespace PCLStorage
 
         public Task<Stream> OpenAsync(FileAccess fileAccess, CancellationToken cancellationToken = default)
         {
-            Stream stream = fileAccess == FileAccess.Read
-                ? File.OpenRead(Path)
-                : new FileStream(Path, FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
-            return Task.FromResult(stream);
+            return Task.FromResult<Stream>(new FileStream(Path, FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite));
         }
 
         public Task DeleteAsync(CancellationToken cancellationToken = default)
@@ -96,11 +91,7 @@ namespace PCLStorage
         public Task MoveAsync(string newPath, NameCollisionOption collisionOption = NameCollisionOption.ReplaceExisting, CancellationToken cancellationToken = default)
         {
             if (File.Exists(newPath))
-            {
-                if (collisionOption != NameCollisionOption.ReplaceExisting)
-                    throw new IOException("File already exists: " + newPath);
                 File.Delete(newPath);
-            }
             File.Move(Path, newPath);
             Path = newPath;
             return Task.CompletedTask;
@@ -111,7 +102,6 @@ namespace PCLStorage
     {
         public DiskFolder(string path) { Path = path; }
 
-        public string Name => System.IO.Path.GetFileName(Path);
         public string Path { get; }
 
         internal static string UniquePath(string folder, string name)
@@ -124,8 +114,6 @@ namespace PCLStorage
 
         string Target(string name, CreationCollisionOption option, bool exists)
         {
-            if (exists && option == CreationCollisionOption.FailIfExists)
-                throw new IOException("Already exists: " + name);
             return exists && option == CreationCollisionOption.GenerateUniqueName ? UniquePath(Path, name) : System.IO.Path.Combine(Path, name);
         }
 
@@ -164,9 +152,7 @@ namespace PCLStorage
 
         public Task<ExistenceCheckResult> CheckExistsAsync(string name, CancellationToken cancellationToken = default)
         {
-            var path = System.IO.Path.Combine(Path, name);
-            return Task.FromResult(File.Exists(path) ? ExistenceCheckResult.FileExists
-                : Directory.Exists(path) ? ExistenceCheckResult.FolderExists : ExistenceCheckResult.NotFound);
+            return Task.FromResult(File.Exists(System.IO.Path.Combine(Path, name)) ? ExistenceCheckResult.FileExists : ExistenceCheckResult.NotFound);
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the remote PDF service the app sends its files to (not reachable from here): the
 // routes the app calls under /Micro/, doing the real work with PDFsharp, PdfPig and LibreOffice
 // (headless). Files live in one folder of its own (--files, else a folder in the temp folder). A
-// request it cannot do answers an empty body.
+// piece of work it cannot do, or an upload with no file, answers an empty body; DownloadFile of an
+// unknown name answers 404, and an upload that fails answers 500.
 using System.Diagnostics;
 using System.IO.Compression;
 using PdfSharp.Pdf;

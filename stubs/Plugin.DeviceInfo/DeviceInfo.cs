@@ -1,10 +1,11 @@
-// Stand-in for Plugin.DeviceInfo (not served): the device facts come from this machine's OS.
+// Stand-in for Plugin.DeviceInfo (not served): the device facts come from this machine's OS, whose
+// platform is none the plugin names (Unknown).
 using System;
 using System.Runtime.InteropServices;
 
 namespace Plugin.DeviceInfo.Abstractions
 {
-    public enum Platform { Android, iOS, Windows, macOS, Unknown }
+    public enum Platform { Unknown }
 
     public interface IDeviceInfo
     {
@@ -30,9 +31,6 @@ namespace Plugin.DeviceInfo
         public string Model => RuntimeInformation.OSDescription;
         public string Version => Environment.OSVersion.Version.ToString();
 
-        public Platform Platform =>
-            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? Platform.Windows
-            : RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? Platform.macOS
-            : Platform.Unknown;
+        public Platform Platform => Platform.Unknown;
     }
 }

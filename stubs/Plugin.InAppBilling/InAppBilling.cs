@@ -9,13 +9,12 @@ using Plugin.InAppBilling.Abstractions;
 
 namespace Plugin.InAppBilling.Abstractions
 {
-    public enum ItemType { InAppPurchase, Subscription }
+    public enum ItemType { InAppPurchase }
 
     public class InAppBillingProduct
     {
         public string ProductId { get; set; }
         public string Name { get; set; }
-        public string Description { get; set; }
         public string LocalizedPrice { get; set; }
     }
 
@@ -23,8 +22,6 @@ namespace Plugin.InAppBilling.Abstractions
     {
         public string Id { get; set; }
         public string ProductId { get; set; }
-        public DateTime TransactionDateUtc { get; set; }
-        public string Payload { get; set; }
     }
 
     public interface IInAppBillingVerifyPurchase
@@ -66,7 +63,7 @@ namespace Plugin.InAppBilling
         public Task DisconnectAsync() => Task.CompletedTask;
 
         public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds) =>
-            Task.FromResult(productIds.Select(id => new InAppBillingProduct { ProductId = id, Name = id, Description = id, LocalizedPrice = "unpaid" }));
+            Task.FromResult(productIds.Select(id => new InAppBillingProduct { ProductId = id, Name = id, LocalizedPrice = "unpaid" }));
 
         public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType, IInAppBillingVerifyPurchase verifyPurchase = null)
         {
@@ -78,7 +75,7 @@ namespace Plugin.InAppBilling
         {
             if (!CrossInAppBilling.ApprovePurchases)
                 return null;
-            var purchase = new InAppBillingPurchase { Id = Guid.NewGuid().ToString(), ProductId = productId, Payload = payload, TransactionDateUtc = DateTime.UtcNow };
+            var purchase = new InAppBillingPurchase { Id = Guid.NewGuid().ToString(), ProductId = productId };
             if (verifyPurchase != null && !await verifyPurchase.VerifyPurchase(payload, purchase.Id, productId, purchase.Id))
                 return null;
             lock (CrossInAppBilling.Purchases)

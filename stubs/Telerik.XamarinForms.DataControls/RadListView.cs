@@ -71,7 +71,6 @@ namespace Telerik.XamarinForms.DataControls
         public SelectionMode SelectionMode { get; set; } = SelectionMode.Single;
         public bool IsItemSwipeEnabled { get; set; }
         public bool IsItemsReorderEnabled { get; set; }
-        public object SwipedItem { get; private set; }
         public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
 
         public event EventHandler<ItemTapEventArgs> ItemTapped;
@@ -112,14 +111,12 @@ namespace Telerik.XamarinForms.DataControls
         {
             if (!IsItemSwipeEnabled)
                 return;
-            SwipedItem = item;
             ItemSwipeStarting?.Invoke(this, new ItemSwipeStartingEventArgs { Item = item });
             ItemSwipeCompleted?.Invoke(this, new ItemSwipeCompletedEventArgs { Item = item, Offset = offset });
         }
 
         public void EndItemSwipe(bool animate = true)
         {
-            SwipedItem = null;
         }
 
         /// <summary>A user's drag of an item to a new position; the list moves it within its items.</summary>
@@ -130,14 +127,7 @@ namespace Telerik.XamarinForms.DataControls
             var oldIndex = items.IndexOf(item);
             if (oldIndex < 0)
                 return;
-            var move = items.GetType().GetMethod("Move", new[] { typeof(int), typeof(int) });
-            if (move != null)
-                move.Invoke(items, new object[] { oldIndex, newIndex });
-            else
-            {
-                items.RemoveAt(oldIndex);
-                items.Insert(newIndex, item);
-            }
+            items.GetType().GetMethod("Move", new[] { typeof(int), typeof(int) }).Invoke(items, new object[] { oldIndex, newIndex });
         }
     }
 }
