@@ -50,6 +50,22 @@ namespace Talnodex.Theta.Tests
             return session.Phone.Navigation.CurrentPage;
         }
 
+        /// <summary>Opens the tool, goes back to the menu and opens it again: the first page and the one now open.</summary>
+        static (Page First, Page Tool) OpenTwice(Session session, string tile)
+        {
+            var first = session.OpenTool(tile);
+            session.Phone.Back().Wait();
+            session.WaitUntil(() => session.Phone.Navigation.CurrentPage is Views.MenuPage);
+            return (first, session.OpenTool(tile));
+        }
+
+        /// <summary>The job ran once, on the open page: neither page holds a row still in progress.</summary>
+        static void RanOnce(Session session, (Page First, Page Tool) pages) => session.OnMain(() =>
+        {
+            Assert.Empty(pages.First.FindByName<StackLayout>("containerNewItem").Children);
+            Assert.Empty(pages.Tool.FindByName<StackLayout>("containerNewItem").Children);
+        });
+
         static FileItem Result(Session session, Page tool)
         {
             var viewModel = (AlphaBaseViewModel)tool.BindingContext;
@@ -61,13 +77,15 @@ namespace Talnodex.Theta.Tests
         public void LockWithACredentialMadeInTheSelectorNeedsItsUserPassword()
         {
             using var session = new Session();
-            var tool = session.OpenTool("LOCK");
+            var pages = OpenTwice(session, "LOCK");
+            var tool = pages.Tool;
             var selector = Pick(session, tool, session.MakePdf("open.pdf", "secret"));
             session.Tap(selector, "Create New");
             Create(session, Popup<CreatePasswordPage>(session), "Work", "reader", "editor");
 
             var item = Result(session, tool);
             Assert.Equal(FileStatus.Done, item.FileStatus);
+            RanOnce(session, pages);
             Assert.Equal("Work", Assert.Single(Saved).Name);
             Assert.ThrowsAny<Exception>(() => PdfReader.Open(item.Output.FilePath, PdfDocumentOpenMode.Import));
             Assert.Equal(1, PdfReader.Open(item.Output.FilePath, "reader", PdfDocumentOpenMode.Import).PageCount);
@@ -87,13 +105,15 @@ namespace Talnodex.Theta.Tests
         public void UnlockWithTheRightPasswordOpensWithoutOne()
         {
             using var session = new Session();
-            var tool = session.OpenTool("UNLOCK");
+            var pages = OpenTwice(session, "UNLOCK");
+            var tool = pages.Tool;
             var selector = Pick(session, tool, LockedPdf(session));
             session.Tap(selector, "Create New");
             Create(session, Popup<CreatePasswordPage>(session), "Work", "reader", "editor");
 
             var item = Result(session, tool);
             Assert.Equal(FileStatus.Done, item.FileStatus);
+            RanOnce(session, pages);
             using var result = UglyToad.PdfPig.PdfDocument.Open(item.Output.FilePath);
             Assert.Equal("secret", result.GetPage(1).Text);
         }

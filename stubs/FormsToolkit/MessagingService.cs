@@ -1,5 +1,6 @@
 // Stand-in for FormsToolkit's MessagingService (not served): it hands each message on to
-// Xamarin.Forms' MessagingCenter.
+// Xamarin.Forms' MessagingCenter. An unsubscribe undoes the subscriptions of its own form only: the
+// untyped one those without arguments, Unsubscribe<TArgs> those with arguments of TArgs.
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -11,6 +12,7 @@ namespace FormsToolkit
         void Subscribe(string message, Action<IMessagingService> callback);
         void Subscribe<TArgs>(string message, Action<IMessagingService, TArgs> callback);
         void Unsubscribe(string message);
+        void Unsubscribe<TArgs>(string message);
         void SendMessage(string message);
         void SendMessage<TArgs>(string message, TArgs args);
     }
@@ -19,10 +21,10 @@ namespace FormsToolkit
     {
         public static IMessagingService Current { get; } = new MessagingService();
 
-        // What undoes each subscription, by message.
-        readonly Dictionary<string, List<Action>> _unsubscribers = new Dictionary<string, List<Action>>();
+        // What undoes each subscription, by message and argument type (null without arguments).
+        readonly Dictionary<(string, Type), List<Action>> _unsubscribers = new Dictionary<(string, Type), List<Action>>();
 
-        void Remember(string message, Action unsubscribe)
+        void Remember((string, Type) message, Action unsubscribe)
         {
             lock (_unsubscribers)
             {
@@ -36,17 +38,21 @@ namespace FormsToolkit
         {
             var subscriber = new object();
             MessagingCenter.Subscribe<IMessagingService>(subscriber, message, callback);
-            Remember(message, () => MessagingCenter.Unsubscribe<IMessagingService>(subscriber, message));
+            Remember((message, null), () => MessagingCenter.Unsubscribe<IMessagingService>(subscriber, message));
         }
 
         public void Subscribe<TArgs>(string message, Action<IMessagingService, TArgs> callback)
         {
             var subscriber = new object();
             MessagingCenter.Subscribe<IMessagingService, TArgs>(subscriber, message, callback);
-            Remember(message, () => MessagingCenter.Unsubscribe<IMessagingService, TArgs>(subscriber, message));
+            Remember((message, typeof(TArgs)), () => MessagingCenter.Unsubscribe<IMessagingService, TArgs>(subscriber, message));
         }
 
-        public void Unsubscribe(string message)
+        public void Unsubscribe(string message) => Unsubscribe((message, null));
+
+        public void Unsubscribe<TArgs>(string message) => Unsubscribe((message, typeof(TArgs)));
+
+        void Unsubscribe((string, Type) message)
         {
             List<Action> list;
             lock (_unsubscribers)

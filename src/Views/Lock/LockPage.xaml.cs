@@ -31,7 +31,7 @@ namespace Talnodex.Theta.Views.Lock
             fab.Clicked += AddButtonClicked;
             // Drops any handler left by an earlier LockPage instance, so one credential selection
             // never starts more than one encryption.
-            MessagingService.Current.Unsubscribe("CredentialSelectedForLock");
+            MessagingService.Current.Unsubscribe<FileItem>("CredentialSelectedForLock");
             MessagingService.Current.Subscribe<FileItem>("CredentialSelectedForLock",
                 async (service, item) =>
                 {
