@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using PdfSharp.Pdf.IO;
 using Rg.Plugins.Popup.Services;
+using Talnodex.Theta.Host;
 using Talnodex.Theta.Models;
 using Talnodex.Theta.Renderers.ListView;
 using Talnodex.Theta.Renderers.View;
@@ -166,6 +167,12 @@ namespace Talnodex.Theta.Tests
             var tool = session.OpenTool("LOCK");
             var manager = OpenManager(session, tool);
             var viewModel = (CredentialViewModel)manager.BindingContext;
+            var changesOffTheMainThread = 0;
+            viewModel.Credentials.CollectionChanged += (s, e) =>
+            {
+                if (!Phone.MainLoop.IsCurrent)
+                    Interlocked.Increment(ref changesOffTheMainThread);
+            };
             foreach (var name in new[] { "Home", "Work" })
             {
                 session.Toolbar(manager, "Add");
@@ -178,6 +185,7 @@ namespace Talnodex.Theta.Tests
             session.WaitUntil(() => viewModel.Credentials.Count == 1);
             Assert.Equal("Work", Assert.Single(Saved).Name);
             Assert.Contains("[Delete Password] Are you sure you want to delete this password?", session.Output);
+            Assert.Equal(0, changesOffTheMainThread);
         }
     }
 }

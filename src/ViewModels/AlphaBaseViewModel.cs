@@ -192,15 +192,13 @@ namespace Talnodex.Theta.ViewModels
         {
             IsBusy = true;
 
-            await Task.Run(() =>
-            {
-                // The saved item list is deserialized off the calling thread.
-                var items = JsonConvert.DeserializeObject<List<FileItem>>(Settings.CurrentItems);
+            // The saved item list is deserialized off the calling thread, and the bound list is
+            // replaced back on it.
+            var items = await Task.Run(() => JsonConvert.DeserializeObject<List<FileItem>>(Settings.CurrentItems));
 
-                Items.ReplaceRange(items);
+            Items.ReplaceRange(items);
 
-                OnPropertyChanged("IsItemsEmpty");
-            });
+            OnPropertyChanged("IsItemsEmpty");
             IsBusy = false;
         }
 

@@ -17,12 +17,12 @@ namespace Talnodex.Theta.ViewModels
     {
         public ObservableRangeCollection<Credential> Credentials { get; } = new ObservableRangeCollection<Credential>();
 
-        readonly ICommand _loadCredentialsCommand;
+        ICommand _loadCredentialsCommand;
         /// <summary>
-        /// Each read builds a fresh command, so the CanExecute state is not shared between readers.
+        /// Built on the first read and kept, so every reader shares one command and its CanExecute state.
         /// </summary>
         public ICommand LoadCredentialsCommand => _loadCredentialsCommand ??
-                  new Command(async () => await ExecuteLoadCredentialsCommand(), CanExcecuteLoadCredentailsCommand);
+                  (_loadCredentialsCommand = new Command(async () => await ExecuteLoadCredentialsCommand(), CanExcecuteLoadCredentailsCommand));
 
         public bool CanExcecuteLoadCredentailsCommand()
         {
@@ -30,18 +30,22 @@ namespace Talnodex.Theta.ViewModels
         }
 
         /// <summary>
-        /// Deserializing and replacing run off the UI thread; IsBusy stays true until both finish.
+        /// Deserializing runs off the UI thread and replacing on the caller's; IsBusy stays true until
+        /// both finish, or one fails.
         /// </summary>
         public async Task ExecuteLoadCredentialsCommand()
         {
             IsBusy = true;
-            await Task.Run(() =>
+            try
             {
+                var credentialList = await Task.Run(() => JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials));
                 // A null result here passes straight into ReplaceRange.
-                var credentialList = JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials);
                 Credentials.ReplaceRange(credentialList);
-            });
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         public CredentialViewModel()

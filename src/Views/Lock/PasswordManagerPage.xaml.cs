@@ -62,23 +62,20 @@ namespace Talnodex.Theta.Views.Lock
 
         async void ListViewEx_OnItemLongClicked(object sender, object item)
         {
-            await DisplayAlert("Delete Password", "Are you sure you want to delete this password?", "Yes", "No").ContinueWith(async (task) =>
+            if (await DisplayAlert("Delete Password", "Are you sure you want to delete this password?", "Yes", "No"))
             {
-                if (task.Result)
-                {
-                    var credential = item as Credential;
+                var credential = item as Credential;
 
-                    if (credential == null)
-                        return;
-                    
-                    var wallets = JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials);
-                    var itemToRemove = wallets.FirstOrDefault(p => string.Equals(credential.Name, p.Name, System.StringComparison.OrdinalIgnoreCase));
-                    wallets.Remove(itemToRemove);
+                if (credential == null)
+                    return;
+                
+                var wallets = JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials);
+                var itemToRemove = wallets.FirstOrDefault(p => string.Equals(credential.Name, p.Name, System.StringComparison.OrdinalIgnoreCase));
+                wallets.Remove(itemToRemove);
 
-                    Settings.Credentials = JsonConvert.SerializeObject(wallets);
-                    await RefreshCredentials();
-                }
-            });
+                Settings.Credentials = JsonConvert.SerializeObject(wallets);
+                await RefreshCredentials();
+            }
         }
     }
 }
