@@ -18,6 +18,12 @@ namespace Talnodex.Theta.Tests
             Assert.Equal(
                 "PDF Tool Ultimate\nMANAGE DOCUMENTS\n  TO PDF\n  MERGE\n  COMPRESS\n  FLATTEN\nMANAGE PAGES\n  FETCH\n  DELETE\n  ROTATE\n  RE-ORDER\n" +
                 "EXTRACTION\n  TO TEXT\n  TO IMAGES\nSECURITY\n  LOCK\n  UNLOCK\n", screen.Replace("\r", ""));
+
+            // A tile's icon is tinted with its colour; a colour that is not set leaves the icon untinted.
+            var tint = (IValueConverter)session.Phone.Menu.Resources["TintColorToTransformation"];
+            var red = (FFImageLoading.Transformations.TintTransformation)Assert.Single((IEnumerable<object>)tint.Convert("#FF0000", null, null, null));
+            Assert.Equal((255, 0, 0, 255), (red.R, red.G, red.B, red.A));
+            Assert.Empty((IEnumerable<object>)tint.Convert(null, null, null, null));
         }
 
         [Fact]

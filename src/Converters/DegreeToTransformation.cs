@@ -33,7 +33,7 @@ namespace Talnodex.Theta.Converters
 
 	/// <summary>
 	/// Converts a Color or hex string into a solid tint transformation list; any other value falls
-	/// back to Color.Default.
+	/// back to Color.Default, which yields an empty list, so the image is shown untinted.
 	/// </summary>
 	public class TintColorToTransformation : IValueConverter
 	{
@@ -49,6 +49,8 @@ namespace Talnodex.Theta.Converters
 			{
 				color = Color.FromHex((string)value);
 			}
+			if (color.IsDefault)
+				return tops;
 
 			// Components are 0..1 doubles; scaling by 255 gives byte channels, e.g. 0.5 becomes
 			// 128 after rounding.
