@@ -61,6 +61,8 @@ namespace Talnodex.Theta
             {
                 if (CurrentPage is Views.Compress.CompressPage)
                     return ColorEx.CompressColorDark;
+                if (CurrentPage is Views.Crop.CropPage)
+                    return ColorEx.CropColorDark;
                 if (CurrentPage is Views.Flatten.FlattenPage)
                     return ColorEx.FlattenColorDark;
                 if (CurrentPage is Views.Delete.DeletePage)

@@ -26,8 +26,8 @@ namespace Talnodex.Theta
             public const string ReorderPageUrl = "http://www.pdfservice.example/Micro/ReorderPages?fileName={0}&pages={1}";
             public const string ExtractTextUrl = "http://www.pdfservice.example/Micro/ExtractText?fileName={0}";
             public const string ExtractImageUrl = "http://www.pdfservice.example/Micro/ExtractImage?fileName={0}";
-            public const string EncryptPdfUrl = "http://www.pdfservice.example/Micro/EncryptPdf?fileName={0}&userPassword={1}&ownerPassword={2}";
-            public const string DecryptPdfUrl = "http://www.pdfservice.example/Micro/DecryptPdf?fileName={0}&userPassword={1}&ownerPassword={2}";
+            public const string EncryptPdfUrl = "https://www.pdfservice.example/Micro/EncryptPdf?fileName={0}&userPassword={1}&ownerPassword={2}";
+            public const string DecryptPdfUrl = "https://www.pdfservice.example/Micro/DecryptPdf?fileName={0}&userPassword={1}&ownerPassword={2}";
             public const string InsertPurchaseUrl = "http://www.pdfservice.example/Micro/InsertPurchase?platform={0}&deviceId={1}&model={2}&version={3}&appName={4}&appVersion={5}&item={6}&status={7}";
         }
         #endregion

@@ -763,6 +763,7 @@ namespace Talnodex.Theta.Views.Base
                             var file = await folder.GetFileAsync(fileItem.Output.FileName);
                             using (var writeStream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                             {
+                                writeStream.SetLength(0);
                                 writeStream.Write(args.DataArray, 0, args.DataArray.Length);
                             }
 
