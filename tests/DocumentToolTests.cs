@@ -99,15 +99,10 @@ namespace Talnodex.Theta.Tests
             using var session = new Session();
             var input = session.MakePdf("big.pdf", Enumerable.Range(1, 20).Select(i => new string('x', 40) + i).ToArray());
             var page = session.OpenTool("COMPRESS");
-            var changesOffTheMainThread = 0;
-            ((AlphaBaseViewModel)page.BindingContext).Items.CollectionChanged += (s, e) =>
-            {
-                if (!Host.Phone.MainLoop.IsCurrent)
-                    Interlocked.Increment(ref changesOffTheMainThread);
-            };
+            var changesOffTheMainThread = Session.ChangesOffTheMainThread(((AlphaBaseViewModel)page.BindingContext).Items);
             var item = session.RunTool(page, input);
             Assert.Equal(FileStatus.Done, item.FileStatus);
-            Assert.Equal(0, changesOffTheMainThread);
+            Assert.Equal(0, changesOffTheMainThread());
             Assert.True(new System.IO.FileInfo(item.Output.FilePath).Length < new System.IO.FileInfo(input).Length);
             Assert.Equal(20, PdfReader.Open(item.Output.FilePath, PdfDocumentOpenMode.Import).PageCount);
         }

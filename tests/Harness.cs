@@ -85,6 +85,18 @@ namespace Talnodex.Theta.Tests
 
         public void WaitUntil(Func<bool> condition, double seconds = 120) => Phone.WaitUntil(condition, seconds);
 
+        /// <summary>From now on, counts the list's changes raised off the main thread.</summary>
+        public static Func<int> ChangesOffTheMainThread(System.Collections.Specialized.INotifyCollectionChanged list)
+        {
+            var count = 0;
+            list.CollectionChanged += (s, e) =>
+            {
+                if (!Phone.MainLoop.IsCurrent)
+                    Interlocked.Increment(ref count);
+            };
+            return () => count;
+        }
+
         /// <summary>Taps the menu tile with this text and waits for its page.</summary>
         public Page OpenTool(string text)
         {

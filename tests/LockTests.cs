@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PdfSharp.Pdf.IO;
 using Rg.Plugins.Popup.Services;
-using Talnodex.Theta.Host;
 using Talnodex.Theta.Models;
 using Talnodex.Theta.Renderers.ListView;
 using Talnodex.Theta.Renderers.View;
@@ -167,16 +166,15 @@ namespace Talnodex.Theta.Tests
             var tool = session.OpenTool("LOCK");
             var manager = OpenManager(session, tool);
             var viewModel = (CredentialViewModel)manager.BindingContext;
-            var changesOffTheMainThread = 0;
-            viewModel.Credentials.CollectionChanged += (s, e) =>
-            {
-                if (!Phone.MainLoop.IsCurrent)
-                    Interlocked.Increment(ref changesOffTheMainThread);
-            };
+            var changesOffTheMainThread = Session.ChangesOffTheMainThread(viewModel.Credentials);
+            var shown = 0;
             foreach (var name in new[] { "Home", "Work" })
             {
+                // As a user, the next is added once the list shows the last: a refresh asked for while one runs is skipped.
+                session.WaitUntil(() => viewModel.IsNotBusy && viewModel.Credentials.Count == shown);
                 session.Toolbar(manager, "Add");
                 Create(session, Popup<CreatePasswordPage>(session), name, "a", "b");
+                shown++;
             }
             session.WaitUntil(() => viewModel.Credentials.Count == 2);
 
@@ -185,7 +183,7 @@ namespace Talnodex.Theta.Tests
             session.WaitUntil(() => viewModel.Credentials.Count == 1);
             Assert.Equal("Work", Assert.Single(Saved).Name);
             Assert.Contains("[Delete Password] Are you sure you want to delete this password?", session.Output);
-            Assert.Equal(0, changesOffTheMainThread);
+            Assert.Equal(0, changesOffTheMainThread());
         }
     }
 }
