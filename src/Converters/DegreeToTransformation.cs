@@ -14,15 +14,15 @@ namespace Talnodex.Theta.Converters
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var tops = new List<FFImageLoading.Work.ITransformation>();
+			var transformations = new List<FFImageLoading.Work.ITransformation>();
 			if (value != null)
 			{
 				// Throws for values that cannot be converted to double, such as non-numeric
 				// strings.
 				var degree = System.Convert.ToDouble(value);
-				tops.Add(new RotateTransformation(degree, true, true));
+				transformations.Add(new RotateTransformation(degree, true, true));
 			}
-			return tops;
+			return transformations;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -39,7 +39,7 @@ namespace Talnodex.Theta.Converters
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var tops = new List<FFImageLoading.Work.ITransformation>();
+			var transformations = new List<FFImageLoading.Work.ITransformation>();
 			var color = Color.Default;
 			if (value is Color)
 			{
@@ -50,7 +50,7 @@ namespace Talnodex.Theta.Converters
 				color = Color.FromHex((string)value);
 			}
 			if (color.IsDefault)
-				return tops;
+				return transformations;
 
 			// Components are 0..1 doubles; scaling by 255 gives byte channels, e.g. 0.5 becomes
 			// 128 after rounding.
@@ -59,9 +59,9 @@ namespace Talnodex.Theta.Converters
 			int blue = System.Convert.ToInt32(color.B * 255);
 			int alpha = System.Convert.ToInt32(color.A * 255);
 
-			tops.Add(new TintTransformation(red, green, blue, alpha) { EnableSolidColor = true });
+			transformations.Add(new TintTransformation(red, green, blue, alpha) { EnableSolidColor = true });
 
-			return tops;
+			return transformations;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

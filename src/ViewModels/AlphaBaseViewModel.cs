@@ -21,7 +21,7 @@ namespace Talnodex.Theta.ViewModels
     public abstract class AlphaBaseViewModel : BaseNavigationViewModel
     {
         #region Fields
-        readonly Dictionary<string, IFolder> _dtnWorkingFolders = new Dictionary<string, IFolder>();
+        readonly Dictionary<string, IFolder> _workingFolders = new Dictionary<string, IFolder>();
         #endregion
         #region Properties
 
@@ -33,15 +33,15 @@ namespace Talnodex.Theta.ViewModels
                 // gets a folder named "Merge". Each screen type therefore has its own folder, and
                 // it is shared by every instance of that type.
                 var key = this.GetType().Name.Replace("ViewModel", "");
-                if (!_dtnWorkingFolders.ContainsKey(key))
+                if (!_workingFolders.ContainsKey(key))
                 {
                     var rootFolder = DependencyService.Get<IFileService>().RootFolder;
                     // Blocks the calling thread until the folder exists. OpenIfExists reuses a
                     // folder left from an earlier run instead of failing or renaming it.
-                    _dtnWorkingFolders[key] = rootFolder.CreateFolderAsync(key, CreationCollisionOption.OpenIfExists).Result;
+                    _workingFolders[key] = rootFolder.CreateFolderAsync(key, CreationCollisionOption.OpenIfExists).Result;
                 }
 
-                return _dtnWorkingFolders[key];
+                return _workingFolders[key];
             }
         }
 

@@ -22,9 +22,9 @@ namespace Talnodex.Theta.ViewModels
         /// Built on the first read and kept, so every reader shares one command and its CanExecute state.
         /// </summary>
         public ICommand LoadCredentialsCommand => _loadCredentialsCommand ??
-                  (_loadCredentialsCommand = new Command(async () => await ExecuteLoadCredentialsCommand(), CanExcecuteLoadCredentailsCommand));
+                  (_loadCredentialsCommand = new Command(async () => await ExecuteLoadCredentialsCommand(), CanExecuteLoadCredentialsCommand));
 
-        public bool CanExcecuteLoadCredentailsCommand()
+        public bool CanExecuteLoadCredentialsCommand()
         {
             return IsNotBusy;
         }

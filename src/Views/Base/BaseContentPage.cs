@@ -171,16 +171,16 @@ namespace Talnodex.Theta.Views.Base
             {
                 foreach (var item in args.RemovedItems)
                 {
-                    var _item = (PageModel)item;
+                    var page = (PageModel)item;
                     // Selection is copied onto the view model's pages by Id, so IsSelected and the
                     // title count reflect the list control's selection.
-                    AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == _item.Id).IsSelected = false;
+                    AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == page.Id).IsSelected = false;
                 }
 
                 foreach (var item in args.AddedItems)
                 {
-                    var _item = (PageModel)item;
-                    AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == _item.Id).IsSelected = true;
+                    var page = (PageModel)item;
+                    AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == page.Id).IsSelected = true;
                 }
 
                 var numberPage = AppContext.CurrentViewModel.ThumbnailPages.Count(p => p.IsSelected);
@@ -217,8 +217,8 @@ namespace Talnodex.Theta.Views.Base
                 {
                     foreach (var item in args.OldItems)
                     {
-                        var _item = (PageModel)item;
-                        AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == _item.Id).IsSelected = false;
+                        var page = (PageModel)item;
+                        AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == page.Id).IsSelected = false;
                     }
                 }
 
@@ -226,8 +226,8 @@ namespace Talnodex.Theta.Views.Base
                 {
                     foreach (var item in args.NewItems)
                     {
-                        var _item = (PageModel)item;
-                        AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == _item.Id).IsSelected = true;
+                        var page = (PageModel)item;
+                        AppContext.CurrentViewModel.ThumbnailPages.FirstOrDefault(p => p.Id == page.Id).IsSelected = true;
                     }
                 }
 
@@ -475,8 +475,8 @@ namespace Talnodex.Theta.Views.Base
                     // The retried item is removed from storage and the list reloaded before the
                     // rerun, so the rerun can store it again as a new entry.
                     var localFileItems = JsonConvert.DeserializeObject<List<FileItem>>(Settings.CurrentItems);
-                    var _item = localFileItems.FirstOrDefault(p => p.Id == fileItem.Id);
-                    localFileItems.Remove(_item);
+                    var storedItem = localFileItems.FirstOrDefault(p => p.Id == fileItem.Id);
+                    localFileItems.Remove(storedItem);
                     Settings.CurrentItems = JsonConvert.SerializeObject(localFileItems);
                     AppContext.CurrentViewModel.LoadItemsCommand.Execute(null);
                     await ExecuteRetryOption(fileItem);
@@ -560,7 +560,7 @@ namespace Talnodex.Theta.Views.Base
                 Padding = 0,
                 HeightRequest = 28
             };
-            var label2 = new Label
+            var detailLabel = new Label
             {
                 Text = $"{fileItem.CreatedAt:yyyy MMMM dd}  •  {fileItem.Input.Sum(p => p.FileSize).ToDisplaySize()}",
                 FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -569,7 +569,7 @@ namespace Talnodex.Theta.Views.Base
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 LineBreakMode = LineBreakMode.TailTruncation
             };
-            detailStack.Children.Add(label2);
+            detailStack.Children.Add(detailLabel);
             contentContainer.Children.Add(label);
             contentContainer.Children.Add(detailStack);
 
@@ -586,16 +586,16 @@ namespace Talnodex.Theta.Views.Base
             rootStack.Children.Add(iconContainer);
             rootStack.Children.Add(contentContainer);
 
-            var _root = new StackLayout
+            var contentStack = new StackLayout
             {
                 Spacing = 0,
                 Padding = 0,
                 Margin = 0
             };
-            _root.Children.Add(rootStack);
-            _root.Children.Add(progressBar);
+            contentStack.Children.Add(rootStack);
+            contentStack.Children.Add(progressBar);
 
-            rootItem.Content = _root;
+            rootItem.Content = contentStack;
             // New items appear at the top, above earlier ones, while they are in progress.
             NewItemContainer?.Children.Insert(0, element);
 
@@ -962,13 +962,13 @@ namespace Talnodex.Theta.Views.Base
 
         private int CalcThumbnailHeight(PdfMode pdfMode, int spanCount)
         {
-            var portraitHeightOper = 1.4142;
-            var landscapeHeightOper = 1.4142;
+            var portraitHeightRatio = 1.4142;
+            var landscapeHeightRatio = 1.4142;
             var width = CalcThumbnailWidth(spanCount);
             // Portrait pages are taller than wide by this ratio, and landscape pages shorter. For
             // example, a width of 81 gives 81 * 1.4142 ≈ 115 in portrait and 81 / 1.4142 ≈ 57 in
             // landscape. Convert.ToInt32 rounds to the nearest integer.
-            return Convert.ToInt32(pdfMode == PdfMode.Portrait ? width * portraitHeightOper : width / landscapeHeightOper);
+            return Convert.ToInt32(pdfMode == PdfMode.Portrait ? width * portraitHeightRatio : width / landscapeHeightRatio);
         }
         #endregion
     }

@@ -31,11 +31,11 @@ namespace Talnodex.Theta.Views.Crop
             // Without a page there is no image to edit, so the editor is never built and the
             // buttons' cast of Children[0] would fail.
             if (_selectedPage == null) return;
-            var imgStream = _selectedPage.ThumbnailPath;
+            var imagePath = _selectedPage.ThumbnailPath;
 
             var editor = new Renderers.Syncfusion.SfImageEditorEx()
             {
-                Source = ImageSource.FromFile(imgStream),
+                Source = ImageSource.FromFile(imagePath),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 IsToolbarVisible = true
@@ -44,15 +44,15 @@ namespace Talnodex.Theta.Views.Crop
             editor.ImageSaved += async (sender, args) =>
             {
                 //Create new file
-                var cropedImage = await AppContext.CurrentViewModel.CreateTempImage();
+                var croppedImage = await AppContext.CurrentViewModel.CreateTempImage();
 
                 //Move new image over the temp file created
                 var tempCrop = await FileSystem.Current.GetFileFromPathAsync(args.Location);
                 // The editor's saved file is moved over the new temp file, so the page ends up
                 // pointing at a fresh path rather than the editor's save location.
-                await tempCrop.MoveAsync(cropedImage.Path, NameCollisionOption.ReplaceExisting);
+                await tempCrop.MoveAsync(croppedImage.Path, NameCollisionOption.ReplaceExisting);
 
-                _selectedPage.ThumbnailPath = cropedImage.Path;
+                _selectedPage.ThumbnailPath = croppedImage.Path;
                 MessagingService.Current.SendMessage("CropSelected", _selectedPage);
             };
             

@@ -82,10 +82,10 @@ namespace Talnodex.Theta.Views.Delete
             ViewModel.Title = "Select";
             await ViewModel.ClearThumbnails();
 
-            var deleteResulPage = tabbedPage.Children[1] as DeleteResultPage;
-            if (deleteResulPage != null) {
+            var deleteResultPage = tabbedPage.Children[1] as DeleteResultPage;
+            if (deleteResultPage != null) {
                 SelectedFile.AdditionalObjects["Delete_SelectedPages"] = lsSelectedPages;
-                await deleteResulPage.AddNewFile(SelectedFile);
+                await deleteResultPage.AddNewFile(SelectedFile);
             }
         }
 	}

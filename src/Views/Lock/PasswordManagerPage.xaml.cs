@@ -45,7 +45,7 @@ namespace Talnodex.Theta.Views.Lock
 
         async Task RefreshCredentials()
         {
-            if (ViewModel.CanExcecuteLoadCredentailsCommand()) {
+            if (ViewModel.CanExecuteLoadCredentialsCommand()) {
                 await ViewModel.ExecuteLoadCredentialsCommand();
             }
         }
@@ -69,11 +69,11 @@ namespace Talnodex.Theta.Views.Lock
                 if (credential == null)
                     return;
                 
-                var wallets = JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials);
-                var itemToRemove = wallets.FirstOrDefault(p => string.Equals(credential.Name, p.Name, System.StringComparison.OrdinalIgnoreCase));
-                wallets.Remove(itemToRemove);
+                var credentials = JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials);
+                var itemToRemove = credentials.FirstOrDefault(p => string.Equals(credential.Name, p.Name, System.StringComparison.OrdinalIgnoreCase));
+                credentials.Remove(itemToRemove);
 
-                Settings.Credentials = JsonConvert.SerializeObject(wallets);
+                Settings.Credentials = JsonConvert.SerializeObject(credentials);
                 await RefreshCredentials();
             }
         }

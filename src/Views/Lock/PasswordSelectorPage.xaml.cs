@@ -37,7 +37,7 @@ namespace Talnodex.Theta.Views.Lock
 
             ViewModel.IsInitialized = true;
 
-            if (ViewModel.CanExcecuteLoadCredentailsCommand())
+            if (ViewModel.CanExecuteLoadCredentialsCommand())
             {
                 await ViewModel.ExecuteLoadCredentialsCommand();
             }

@@ -41,7 +41,7 @@ namespace Talnodex.Theta.Views.Rotate
         {
             // process single item
             List<int> lsSelectedPages = new List<int>();
-            List<double> lsSelectedDegress = new List<double>();
+            List<double> lsSelectedDegrees = new List<double>();
             // If the key is absent, the list stays empty and joins to an empty string.
             if (item.AdditionalObjects.ContainsKey("Rotate_SelectedPages"))
             {
@@ -49,7 +49,7 @@ namespace Talnodex.Theta.Views.Rotate
             }
             if (item.AdditionalObjects.ContainsKey("Rotate_SelectedDegrees"))
             {
-                lsSelectedDegress = item.AdditionalObjects["Rotate_SelectedDegrees"] as List<double>;
+                lsSelectedDegrees = item.AdditionalObjects["Rotate_SelectedDegrees"] as List<double>;
             }
 
             await StartProcess(item, async (lsFiles) =>
@@ -59,7 +59,7 @@ namespace Talnodex.Theta.Views.Rotate
                 return await ViewModel.RotatePages(
                     lsFiles.FirstOrDefault(),
                     string.Join(";", lsSelectedPages),
-                    string.Join(";", lsSelectedDegress));
+                    string.Join(";", lsSelectedDegrees));
             });
 
         }

@@ -83,19 +83,19 @@ namespace Talnodex.Theta.Views.Rotate
             // Every page is passed on, selected or not, so this list and the degree list stay the
             // same length and index i of each describes the same page.
             var lsSelectedPages = ViewModel.ThumbnailPages.Select(p => p.PageNumber).ToList();
-            var lsDegress = ViewModel.ThumbnailPages.Select(p => p.Degree).ToList();
+            var lsDegrees = ViewModel.ThumbnailPages.Select(p => p.Degree).ToList();
 
             ViewModel.Title = "Select";
             // Both lists are copied above because clearing the thumbnails would leave nothing to
             // read afterwards.
             await ViewModel.ClearThumbnails();
 
-            if (tabbedPage.Children[1] is RotateResultPage page2)
+            if (tabbedPage.Children[1] is RotateResultPage resultPage)
             {
                 SelectedFile.AdditionalObjects["Rotate_SelectedPages"] = lsSelectedPages;
-                SelectedFile.AdditionalObjects["Rotate_SelectedDegrees"] = lsDegress;
+                SelectedFile.AdditionalObjects["Rotate_SelectedDegrees"] = lsDegrees;
 
-                await page2.AddNewFile(SelectedFile);
+                await resultPage.AddNewFile(SelectedFile);
             }
         }
     }
