@@ -27,8 +27,8 @@ namespace Talnodex.Theta.Views.Crop {
             BindingContext = ViewModel;
             // Removing any earlier "CropSelected" handler first keeps a recreated page from
             // stacking subscriptions and applying each returned thumbnail more than once.
-            MessagingService.Current.Unsubscribe<PageModel>("CropSelected");
-            MessagingService.Current.Subscribe<PageModel>("CropSelected", (service, item) => {
+            MessagingService.Current.Unsubscribe<PageModel>(Constants.MessageKeys.CropSelected);
+            MessagingService.Current.Subscribe<PageModel>(Constants.MessageKeys.CropSelected, (service, item) => {
                 // The message can arrive off the UI thread, and ThumbnailPath is bound to the
                 // cached image, so the update is marshalled to the main thread.
                 Device.BeginInvokeOnMainThread(() => {

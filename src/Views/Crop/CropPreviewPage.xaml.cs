@@ -53,7 +53,7 @@ namespace Talnodex.Theta.Views.Crop
                 await tempCrop.MoveAsync(croppedImage.Path, NameCollisionOption.ReplaceExisting);
 
                 _selectedPage.ThumbnailPath = croppedImage.Path;
-                MessagingService.Current.SendMessage("CropSelected", _selectedPage);
+                MessagingService.Current.SendMessage(Constants.MessageKeys.CropSelected, _selectedPage);
             };
             
             // OnAppearing can run more than once; clearing keeps a single editor as Children[0],

@@ -44,9 +44,9 @@ namespace Talnodex.Theta.Views.Delete
         public async Task AddNewFile(FileItem item)
         {
             var lsSelectedPages = new List<int>();
-            if (item.AdditionalObjects.ContainsKey("Delete_SelectedPages"))
+            if (item.AdditionalObjects.ContainsKey(Constants.ObjectKeys.Delete_SelectedPages))
             {
-                lsSelectedPages = item.AdditionalObjects["Delete_SelectedPages"] as List<int>;
+                lsSelectedPages = item.AdditionalObjects[Constants.ObjectKeys.Delete_SelectedPages] as List<int>;
             }
 
             await StartProcess(item, async (lsFiles) =>

@@ -84,7 +84,7 @@ namespace Talnodex.Theta.Views.Delete
 
             var deleteResultPage = tabbedPage.Children[1] as DeleteResultPage;
             if (deleteResultPage != null) {
-                SelectedFile.AdditionalObjects["Delete_SelectedPages"] = lsSelectedPages;
+                SelectedFile.AdditionalObjects[Constants.ObjectKeys.Delete_SelectedPages] = lsSelectedPages;
                 await deleteResultPage.AddNewFile(SelectedFile);
             }
         }

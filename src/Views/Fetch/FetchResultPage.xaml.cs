@@ -47,8 +47,8 @@ namespace Talnodex.Theta.Views.Fetch
         public async Task AddNewFile(FileItem item)
         {
             var lsSelectedPages = new List<int>();
-            if (item.AdditionalObjects.ContainsKey("Fetch_SelectedPages"))
-                lsSelectedPages = item.AdditionalObjects["Fetch_SelectedPages"] as List<int>;
+            if (item.AdditionalObjects.ContainsKey(Constants.ObjectKeys.Fetch_SelectedPages))
+                lsSelectedPages = item.AdditionalObjects[Constants.ObjectKeys.Fetch_SelectedPages] as List<int>;
             // Only the first produced file is fetched from. Pages [1, 3, 5] become "1;3;5"; with
             // no stored selection the string is empty.
             await StartProcess(item, async lsFiles => await ViewModel.FetchPages(lsFiles.First(), string.Join(";", lsSelectedPages)));

@@ -88,7 +88,7 @@ namespace Talnodex.Theta.Views.Fetch
             {
                 // The results page reads the pages to fetch from this key, so it is set before
                 // AddNewFile.
-                SelectedFile.AdditionalObjects["Fetch_SelectedPages"] = lsSelectedPages;
+                SelectedFile.AdditionalObjects[Constants.ObjectKeys.Fetch_SelectedPages] = lsSelectedPages;
 
                 await resultsPage.AddNewFile(SelectedFile);
             }

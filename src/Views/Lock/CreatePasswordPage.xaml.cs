@@ -66,7 +66,7 @@ namespace Talnodex.Theta.Views.Lock
                 var credentials = JsonConvert.DeserializeObject<List<Credential>>(Settings.Credentials);
                 credentials.Add(credential);
                 Settings.Credentials = JsonConvert.SerializeObject(credentials);
-                MessagingService.Current.SendMessage("CredentialCreated");
+                MessagingService.Current.SendMessage(Constants.MessageKeys.CredentialCreated);
 
             }
             if (_fileItem != null)
@@ -74,11 +74,11 @@ namespace Talnodex.Theta.Views.Lock
                 _fileItem.Credential = credential;
                 if (AppContext.CurrentViewModel is LockViewModel)
                 {
-                    MessagingService.Current.SendMessage("CredentialSelectedForLock", _fileItem);
+                    MessagingService.Current.SendMessage(Constants.MessageKeys.CredentialSelectedForLock, _fileItem);
                 }
                 else if (AppContext.CurrentViewModel is UnlockViewModel)
                 {
-                    MessagingService.Current.SendMessage("CredentialSelectedForUnlock", _fileItem);
+                    MessagingService.Current.SendMessage(Constants.MessageKeys.CredentialSelectedForUnlock, _fileItem);
                 }
             }
 

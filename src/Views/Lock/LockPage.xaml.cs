@@ -31,8 +31,8 @@ namespace Talnodex.Theta.Views.Lock
             fab.Clicked += AddButtonClicked;
             // Drops any handler left by an earlier LockPage instance, so one credential selection
             // never starts more than one encryption.
-            MessagingService.Current.Unsubscribe<FileItem>("CredentialSelectedForLock");
-            MessagingService.Current.Subscribe<FileItem>("CredentialSelectedForLock",
+            MessagingService.Current.Unsubscribe<FileItem>(Constants.MessageKeys.CredentialSelectedForLock);
+            MessagingService.Current.Subscribe<FileItem>(Constants.MessageKeys.CredentialSelectedForLock,
                 async (service, item) =>
                 {
                     await StartProcess(item,

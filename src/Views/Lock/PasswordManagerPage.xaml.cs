@@ -22,9 +22,9 @@ namespace Talnodex.Theta.Views.Lock
             InitializeComponent();
             BindingContext = ViewModel;
 
-            MessagingService.Current.Unsubscribe("CredentialCreated");
+            MessagingService.Current.Unsubscribe(Constants.MessageKeys.CredentialCreated);
 
-            MessagingService.Current.Subscribe("CredentialCreated", async (IMessagingService service) => 
+            MessagingService.Current.Subscribe(Constants.MessageKeys.CredentialCreated, async (IMessagingService service) => 
             {
                 await RefreshCredentials();
             }

@@ -62,11 +62,11 @@ namespace Talnodex.Theta.Views.Lock
             // gets the credential set on the file item.
             if (AppContext.CurrentViewModel is LockViewModel)
             {
-                MessagingService.Current.SendMessage("CredentialSelectedForLock", _fileItem);
+                MessagingService.Current.SendMessage(Constants.MessageKeys.CredentialSelectedForLock, _fileItem);
             }
             else if (AppContext.CurrentViewModel is UnlockViewModel)
             {
-                MessagingService.Current.SendMessage("CredentialSelectedForUnlock", _fileItem);
+                MessagingService.Current.SendMessage(Constants.MessageKeys.CredentialSelectedForUnlock, _fileItem);
             }
 
             await PopupNavigation.Instance.PopAsync();

@@ -32,8 +32,8 @@ namespace Talnodex.Theta.Views.Lock
             // Drop any earlier handler for this message before subscribing, so that constructing
             // another UnlockPage does not leave two handlers that would each decrypt the same
             // selection.
-            MessagingService.Current.Unsubscribe<FileItem>("CredentialSelectedForUnlock");
-            MessagingService.Current.Subscribe<FileItem>("CredentialSelectedForUnlock", async (service, item) =>
+            MessagingService.Current.Unsubscribe<FileItem>(Constants.MessageKeys.CredentialSelectedForUnlock);
+            MessagingService.Current.Subscribe<FileItem>(Constants.MessageKeys.CredentialSelectedForUnlock, async (service, item) =>
             {
                 await StartProcess(item, async lsFiles =>
                 {

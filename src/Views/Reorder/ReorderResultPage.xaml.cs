@@ -98,9 +98,9 @@ namespace Talnodex.Theta.Views.Reorder
 			//
 			// Check for the reorder pages
 			//
-			if (item.AdditionalObjects.ContainsKey("Reorder_SelectedPages"))
+			if (item.AdditionalObjects.ContainsKey(Constants.ObjectKeys.Reorder_SelectedPages))
 			{
-				lsOrderedPages = item.AdditionalObjects["Reorder_SelectedPages"] as List<int>;
+				lsOrderedPages = item.AdditionalObjects[Constants.ObjectKeys.Reorder_SelectedPages] as List<int>;
 			}
 
 
@@ -129,7 +129,7 @@ namespace Talnodex.Theta.Views.Reorder
 				case FileStatus.DownloadFailed:
 					await StartProcess(fileItem, async (lsFiles) =>
 					{
-						string newFilename = await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", fileItem.AdditionalObjects["Reorder_SelectedPages"] as List<int>));
+						string newFilename = await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", fileItem.AdditionalObjects[Constants.ObjectKeys.Reorder_SelectedPages] as List<int>));
 						return newFilename;
 					});
 					break;

@@ -73,7 +73,7 @@ namespace Talnodex.Theta.Views.Reorder
 			{
                 // The result page reads the page order from this key, so the name must match
                 // there.
-                SelectedFile.AdditionalObjects["Reorder_SelectedPages"] = lsOrderedPages;
+                SelectedFile.AdditionalObjects[Constants.ObjectKeys.Reorder_SelectedPages] = lsOrderedPages;
 				await resultsPage.AddNewFile(SelectedFile);
 			}
 		}

@@ -43,13 +43,13 @@ namespace Talnodex.Theta.Views.Rotate
             List<int> lsSelectedPages = new List<int>();
             List<double> lsSelectedDegrees = new List<double>();
             // If the key is absent, the list stays empty and joins to an empty string.
-            if (item.AdditionalObjects.ContainsKey("Rotate_SelectedPages"))
+            if (item.AdditionalObjects.ContainsKey(Constants.ObjectKeys.Rotate_SelectedPages))
             {
-                lsSelectedPages = item.AdditionalObjects["Rotate_SelectedPages"] as List<int>;
+                lsSelectedPages = item.AdditionalObjects[Constants.ObjectKeys.Rotate_SelectedPages] as List<int>;
             }
-            if (item.AdditionalObjects.ContainsKey("Rotate_SelectedDegrees"))
+            if (item.AdditionalObjects.ContainsKey(Constants.ObjectKeys.Rotate_SelectedDegrees))
             {
-                lsSelectedDegrees = item.AdditionalObjects["Rotate_SelectedDegrees"] as List<double>;
+                lsSelectedDegrees = item.AdditionalObjects[Constants.ObjectKeys.Rotate_SelectedDegrees] as List<double>;
             }
 
             await StartProcess(item, async (lsFiles) =>

@@ -92,8 +92,8 @@ namespace Talnodex.Theta.Views.Rotate
 
             if (tabbedPage.Children[1] is RotateResultPage resultPage)
             {
-                SelectedFile.AdditionalObjects["Rotate_SelectedPages"] = lsSelectedPages;
-                SelectedFile.AdditionalObjects["Rotate_SelectedDegrees"] = lsDegrees;
+                SelectedFile.AdditionalObjects[Constants.ObjectKeys.Rotate_SelectedPages] = lsSelectedPages;
+                SelectedFile.AdditionalObjects[Constants.ObjectKeys.Rotate_SelectedDegrees] = lsDegrees;
 
                 await resultPage.AddNewFile(SelectedFile);
             }
