@@ -36,26 +36,22 @@ namespace Talnodex.Theta.ViewModels
         {
             // When there is no navigation the call completes with a null page instead of throwing,
             // so callers must accept null.
-            Page p = await (_navigation?.PopAsync() ?? Task.FromResult<Page>(null));
-            return p;
+            return await (_navigation?.PopAsync() ?? Task.FromResult<Page>(null));
         }
 
         public async Task<Page> PopAsync(bool animated)
         {
-            Page p = await (_navigation?.PopAsync(animated) ?? Task.FromResult<Page>(null));
-            return p;
+            return await (_navigation?.PopAsync(animated) ?? Task.FromResult<Page>(null));
         }
 
         public async Task<Page> PopModalAsync()
         {
-            Page p = await (_navigation?.PopModalAsync() ?? Task.FromResult<Page>(null));
-            return p;
+            return await (_navigation?.PopModalAsync() ?? Task.FromResult<Page>(null));
         }
 
         public async Task<Page> PopModalAsync(bool animated)
         {
-            Page p = await (_navigation?.PopModalAsync(animated) ?? Task.FromResult<Page>(null));
-            return p;
+            return await (_navigation?.PopModalAsync(animated) ?? Task.FromResult<Page>(null));
         }
 
         public async Task PopToRootAsync()

@@ -109,8 +109,7 @@ namespace Talnodex.Theta.Views.Reorder
 				// Only the first file is reordered. The page order goes as one ";"-separated
 				// string, so [3, 1, 2] becomes "3;1;2", and an item with no selected pages gets an
 				// empty string.
-				string newFilename = await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", lsOrderedPages));
-				return newFilename;
+				return await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", lsOrderedPages));
 			});
 
 		}
@@ -129,8 +128,7 @@ namespace Talnodex.Theta.Views.Reorder
 				case FileStatus.DownloadFailed:
 					await StartProcess(fileItem, async (lsFiles) =>
 					{
-						string newFilename = await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", fileItem.AdditionalObjects[Constants.ObjectKeys.Reorder_SelectedPages] as List<int>));
-						return newFilename;
+						return await ViewModel.ReorderPages(lsFiles.FirstOrDefault(), string.Join(";", fileItem.AdditionalObjects[Constants.ObjectKeys.Reorder_SelectedPages] as List<int>));
 					});
 					break;
 			}

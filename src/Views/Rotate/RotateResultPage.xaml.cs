@@ -23,7 +23,7 @@ namespace Talnodex.Theta.Views.Rotate
             base.OnAppearing();
             // OnAppearing fires each time the page shows. This guard limits the setup and loading
             // below to the first appearance for this view model.
-            if (ViewModel.IsInitialized == true)
+            if (ViewModel.IsInitialized)
             {
                 return;
             }

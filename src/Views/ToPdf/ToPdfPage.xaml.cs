@@ -70,8 +70,7 @@ namespace Talnodex.Theta.Views.ToPdf
             //// Reprocess the PDF conversion
             await StartProcess(newItem, async (lsFiles) => {
                 // Only the first input is converted; items built on this page hold one input.
-                string output = await ViewModel.ConvertFile(lsFiles.FirstOrDefault(), ".pdf");
-                return output;
+                return await ViewModel.ConvertFile(lsFiles.FirstOrDefault(), ".pdf");
             });
         }
 
@@ -125,8 +124,7 @@ namespace Talnodex.Theta.Views.ToPdf
             //// Add and process new file as an item being processed
             await StartProcess(newItem, async (lsFiles) => {
                 // Keep in step with the conversion in ExecuteRetryOption.
-                string output = await ViewModel.ConvertFile(lsFiles.FirstOrDefault(), ".pdf");
-                return output;
+                return await ViewModel.ConvertFile(lsFiles.FirstOrDefault(), ".pdf");
             });
         }
     }
